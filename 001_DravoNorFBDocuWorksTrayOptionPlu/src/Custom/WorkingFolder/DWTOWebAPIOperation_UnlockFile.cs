@@ -1,0 +1,64 @@
+using System;
+using DravoNor.FB.DocuWorks.TrayOption.Plugin.Common;
+
+namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
+{
+    /// <summary>
+    ///     ファイルのアンロックを行うクラスです。
+    /// </summary>
+    public class DWTOWebAPIOperation_UnlockFile : DWTOWebAPIOperation
+    {
+        #region メンバ変数
+		/// <summary>
+		///     ファイルのURI
+		/// </summary>
+		private string fileID;
+        #endregion 
+
+        #region 公開メソッド
+        /// <summary>
+        ///     コンストラクタです。
+        /// </summary>
+        /// <param name="info">URL情報クラスのインスタンス</param>
+        /// <param name="fileID">ファイルのURI</param>
+        public DWTOWebAPIOperation_UnlockFile(DWTOUrlInfo info, string fileID)
+            : base(info)
+        {
+            this.fileID = fileID;
+        }
+
+        /// <summary>
+        ///     WebAPIの処理を実行します。
+        /// </summary>
+        protected override void DoWork()
+        {
+            try
+            {
+                // Unlock failures are mapped with the unlock API type so the caller gets a system
+                // error code.
+                WebapiServer.UnLockFile(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions, fileID);
+            }
+            catch (System.Runtime.InteropServices.COMException ex)
+            {
+                // After a lost session, log in once and unlock again; a second failure is not
+                // caught here.
+                if (ex.ErrorCode == unchecked((int)eErrorCode.DWTOERR_WEBAPI_LOGON))
+                {
+                    // ログイン
+                    WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);
+                    WebapiServer.UnLockFile(this.CheckInfo,DWTOWebAPIOperation.WebapiOptions, fileID);
+                }
+                else
+                {
+                    DWTOTray.ThrowExceptionForHResult(DWTOTray.GetSysErrCode(DWTOTray.DWTOEXT_WEBAPITYPE.DWTOEXT_WEBAPITYPE_UNLOCK, ex.ErrorCode));
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any other exception is passed on as its own HRESULT.
+                DWTOTray.ThrowExceptionForHResult(System.Runtime.InteropServices.Marshal.GetHRForException(ex));
+            }
+        }
+        #endregion
+    }
+}
