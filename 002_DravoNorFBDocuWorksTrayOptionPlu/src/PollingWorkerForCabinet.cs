@@ -12,7 +12,6 @@ using System.Runtime.InteropServices;
 using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Common;
 using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Json;
 using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Polling;
-using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.ErrorReson;
 
 namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 {
@@ -26,9 +25,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 
         private string pollingAddress = null;
 
-        private LogInfo pushNotifyLogInfo = null;
+        private LogInfo pushNotifyLogInfo = new LogInfo();
 
-        private ProxyInfo pushNotifyProxyInfo = null;
+        private ProxyInfo pushNotifyProxyInfo = new ProxyInfo();
         
         private string cabinetId = string.Empty;
 

@@ -1,5 +1,4 @@
 using System;
-using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotify;
 
 namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 {
