@@ -291,15 +291,15 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 				typeof(DWTOEXT_FILEICON));
 			// The host sets flags to say which fields it wants; only those fields are overwritten,
 			// and every other field is written back exactly as it was read.
-			if ((data.flags & (uint)DWTOEXT_FILEICON_FLAG.DWTOEXT_FLAG_FILEICON_TYPENAME) != 0)
+			if ((data.flags & DWTO_FILEATA_ITEM.DWTO_FILE_TYPENAME) != 0)
 			{
 				data.typeName = fileIcon.typeName;
 			}
-			if ((data.flags & (uint)DWTOEXT_FILEICON_FLAG.DWTOEXT_FLAG_FILEICON_LARGEICON) != 0)
+			if ((data.flags & DWTO_FILEATA_ITEM.DWTO_FILE_LARGE_ICONINDEX) != 0)
 			{
 				data.iLargeIcon = fileIcon.iLargeIcon;
 			}
-			if ((data.flags & (uint)DWTOEXT_FILEICON_FLAG.DWTOEXT_FLAG_FILEICON_SMALLICON) != 0)
+			if ((data.flags & DWTO_FILEATA_ITEM.DWTO_FILE_SMALL_ICONINDEX) != 0)
 			{
 				data.iSmallIcon = fileIcon.iSmallIcon;
 			}

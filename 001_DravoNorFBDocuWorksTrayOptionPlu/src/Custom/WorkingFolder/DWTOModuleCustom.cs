@@ -12,6 +12,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
     using System.Windows.Forms;
 
     using DravoNor.FB.DocuWorks.TrayOption.Plugin.Common;
+    using DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.CommonResources;
     using DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms;
     using DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOResources;
 
@@ -214,10 +215,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             // Check whether the argument is valid.
             switch (nType)
             {
-                case (uint)DWTOEXT_INFO_TYPE.DWTOEXT_CAPS:
+                case (uint)DWTOEXT_CAPSTYPE.DWTOEXT_CAPSTYPE_PLUGINCAPS:
                     pnCaps = (uint)this.ModuleCaps;
                     break;
-                case (uint)DWTOEXT_INFO_TYPE.DWTOEXT_INTERVAL:
+                case (uint)DWTOEXT_CAPSTYPE.DWTOEXT_CAPSTYPE_INTERVALMODULE:
                     // This getter also fills the cached interval that the update thread sleeps on.
                     pnCaps = this.Interval;
                     break;
@@ -489,7 +490,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
                 foreach (wfolderCommunicationModel.ObjectNode node in objectNode)
                 {
-                    if (node.objectType == (long)wfsObjectType.WFSTYPE_FILE)
+                    if (node.objectType == (long)wfolderCommunicationModel.ObjectType.File)
                     {
                         // The name, ID and modified date form one key, so a rename, replacement or
                         // edit of a file gives a key not seen before.

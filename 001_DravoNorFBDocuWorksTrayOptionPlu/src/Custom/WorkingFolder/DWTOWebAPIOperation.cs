@@ -978,7 +978,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             }
             // OK, 0x800704C7 (also what a cancelled sign-in dialog returns) and 0x80082011 are
             // never shown. Codes without a message are also silent.
-            if (result == (int)HRESULTS.OK ||
+            if (result == (int)DWTOError.DWTO_S_OK ||
                 result == unchecked((int)0x800704C7) ||
                 result == unchecked((int)0x80082011))
             {
@@ -1014,7 +1014,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         private void SubTreadProc()
         {
             // Reset first, so a reused instance does not report the previous run's code.
-            this.result = (int)HRESULTS.OK;
+            this.result = (int)DWTOError.DWTO_S_OK;
             try
             {
                 // The worker thread does not inherit the plugin language, so resource strings and
@@ -1102,11 +1102,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             if (operation.GetType() == typeof(DWTOWebAPIOperation_GetCabinetList))
             {
                 int result = GetCabinetListWithAuth(operation, hwndOwner);
-                if (result != (int)HRESULTS.OK)
+                if (result != (int)DWTOError.DWTO_S_OK)
                     return result;
 
                 SetAuthInfoForRegister(DWTOWebAPIOperation.AuthInfo);
-                return (int)HRESULTS.OK;
+                return (int)DWTOError.DWTO_S_OK;
             }
             else
             {
@@ -1125,7 +1125,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     // This is reached both when the cabinet is not yet signed in and after a
                     // 0x80082011 result.
                     int ret = RecordTrueAuthencation(hwndOwner, operation.UrlInfo);
-                    if (ret != (int)HRESULTS.OK)
+                    if (ret != (int)DWTOError.DWTO_S_OK)
                         return ret;
 
                     DWTOWebAPIOperation.SetAuthInfoForRegister(DWTOWebAPIOperation.AuthInfo);
@@ -1135,7 +1135,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     if (operation.GetType() == typeof(DWTOWebAPIOperation_Login))
                         break;
                 }
-                return (int)HRESULTS.OK;
+                return (int)DWTOError.DWTO_S_OK;
             }
         }
         /// <summary>
@@ -1155,13 +1155,13 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 {
                     int ret = DWTOWebAPIOperation.GetUserInfo(hwndOwner);
 
-                    if (ret != (int)HRESULTS.OK)
+                    if (ret != (int)DWTOError.DWTO_S_OK)
                         return ret;
                 }
 
                 result = operation.Run();
 
-                if (result == (int)HRESULTS.OK || result == unchecked((int)0x800704C7))
+                if (result == (int)DWTOError.DWTO_S_OK || result == unchecked((int)0x800704C7))
                 {
                     break;
                 }
@@ -1210,14 +1210,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 if (!UserIsCredible && !IsHideAuthenticationForm)
                 {
                     int ret = GetUserInfo(hwndOwner);
-                    if (ret != (int)HRESULTS.OK)
+                    if (ret != (int)DWTOError.DWTO_S_OK)
                         return ret;
                 }
                 DWTOWebAPIOperation_Login login = new DWTOWebAPIOperation_Login(info);
 
                 result = login.Run();
 
-                if (result == (int)HRESULTS.OK || result == unchecked((int)0x800704C7))
+                if (result == (int)DWTOError.DWTO_S_OK || result == unchecked((int)0x800704C7))
                 {
                     break;
                 }
@@ -1264,7 +1264,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 if (!IsHideAuthenticationForm)
                 {
                     int ret = DWTOWebAPIOperation.GetUserInfo(hwndOwner);
-                    if (ret != (int)HRESULTS.OK)
+                    if (ret != (int)DWTOError.DWTO_S_OK)
                         return ret;
                 }
             }
@@ -1359,7 +1359,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // A failure creating or showing the form becomes 0x8000FFFF.
                 return unchecked((int)0x8000FFFF);
             }
-            return (int)HRESULTS.OK;
+            return (int)DWTOError.DWTO_S_OK;
         }
 
 

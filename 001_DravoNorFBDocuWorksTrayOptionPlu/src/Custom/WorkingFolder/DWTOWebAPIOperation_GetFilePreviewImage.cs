@@ -80,7 +80,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             }
             catch (COMException ex)
             {
-                if (ex.ErrorCode == unchecked((int)eErrorCode.DWTOERR_WEBAPI_LOGON))
+                if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION))
                 {
                     // ログイン
                     DWTOWebAPIOperation.WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);
