@@ -144,7 +144,7 @@ namespace DWTOServer
                             if (changed > subscribed[target])
                             {
                                 subscribed[target] = changed;
-                                accepted.Add(Quote(target) + ": {\"updateTime\": " + Quote(changed.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture)) + "}");
+                                accepted.Add(Quote(target) + ": {\"updateTime\": " + Quote(changed.ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'Z'", CultureInfo.InvariantCulture)) + "}");
                             }
                         }
 
