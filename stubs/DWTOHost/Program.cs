@@ -14,8 +14,9 @@ namespace DWTOHost
 
 	internal static class Program
 	{
-		private const string Usage = "usage: DWTOHost setup --server URL --polling URL | unregister | caps"
-			+ " | create TRAYFILE | help | menu | watch TRAYFILE SECONDS   [--locale ja-JP]";
+		private const string Usage = "usage: DWTOHost setup --server URL --polling URL [--help FILE] | unregister | caps"
+			+ " | create TRAYFILE | help | menu | watch TRAYFILE SECONDS"
+			+ " | history TRAYFILE [--from DATE] [--to DATE] [--max N]   [--locale ja-JP]";
 
 		/// <summary>
 		/// Listener interval the host asks for when the module has none of its own (ms).
@@ -26,6 +27,11 @@ namespace DWTOHost
 		/// The installer's settings key of the plug-in.
 		/// </summary>
 		private static readonly string settingsKey = @"SOFTWARE\DRAVONOR\DWTO\ExtTray\" + typeof(DWTOModule).GUID.ToString("B").ToUpperInvariant();
+
+		/// <summary>
+		/// The host's own install key, where it keeps its help file.
+		/// </summary>
+		private const string HostKey = @"SOFTWARE\DRAVONOR\DWTO";
 
 		private static string[] arguments;
 
@@ -56,6 +62,8 @@ namespace DWTOHost
 						return Menu();
 					case "watch":
 						return Watch();
+					case "history":
+						return History();
 					default:
 						Console.Error.WriteLine(Usage);
 						return 2;
@@ -80,6 +88,14 @@ namespace DWTOHost
 			{
 				key.SetValue("SERVER", Option("--server", null));
 				key.SetValue("POLLING_SERVER", Option("--polling", null));
+			}
+			string help = Option("--help", string.Empty);
+			if (help.Length > 0)
+			{
+				using (RegistryKey key = Registry.LocalMachine.CreateSubKey(HostKey))
+				{
+					key.SetValue("HelpFilePath", System.IO.Path.GetFullPath(help));
+				}
 			}
 			CallRegistration(typeof(ComRegisterFunctionAttribute));
 			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(settingsKey))
@@ -187,6 +203,70 @@ namespace DWTOHost
 			Marshal.Release(tray);
 			Console.WriteLine("updates: {0}", listener.Updates);
 			return 0;
+		}
+		#endregion
+
+		#region history
+		/// <summary>
+		/// Job 17: the operation history of the tray's folder, as the host's history window reads it.
+		/// </summary>
+		private static int History()
+		{
+			TrayFile data = TrayFile.Load(Argument(1));
+			IntPtr tray;
+			((IDWTOExtModule)CreateModule()).GetTray(data, out tray);
+			IDWTOExtTrayOperationHistory2 history = (IDWTOExtTrayOperationHistory2)Marshal.GetObjectForIUnknown(tray);
+			DWTOEXT_OPERATION_HISTORY_CONDITION condition = new DWTOEXT_OPERATION_HISTORY_CONDITION();
+			condition.sz = (uint)Marshal.SizeOf(typeof(DWTOEXT_OPERATION_HISTORY_CONDITION));
+			condition.maxCount = uint.Parse(Option("--max", "100"), CultureInfo.InvariantCulture);
+			condition.tmFromDate = ToFileTime(DateOption("--from", DateTime.MinValue));
+			condition.tmToDate = ToFileTime(DateOption("--to", DateTime.MaxValue));
+			IntPtr pCondition = Marshal.AllocHGlobal(Marshal.SizeOf(condition));
+			IntPtr pResult = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DWTOEXT_OPERATION_HISTORY_GET_RESULT)));
+			IntPtr pData = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DWTOEXT_OPERATION_HISTORY_DATA)));
+			try
+			{
+				Marshal.StructureToPtr(condition, pCondition, false);
+				history.OpenHistoryWindow(new IntPtr(1));
+				history.GetHistory(IntPtr.Zero, pCondition, pResult);
+				DWTOEXT_OPERATION_HISTORY_GET_RESULT result = (DWTOEXT_OPERATION_HISTORY_GET_RESULT)Marshal.PtrToStructure(pResult, typeof(DWTOEXT_OPERATION_HISTORY_GET_RESULT));
+				for (uint nth = 1; nth <= result.count; nth++)
+				{
+					history.GetNthHistoryData(nth, pData);
+					DWTOEXT_OPERATION_HISTORY_DATA entry = (DWTOEXT_OPERATION_HISTORY_DATA)Marshal.PtrToStructure(pData, typeof(DWTOEXT_OPERATION_HISTORY_DATA));
+					Marshal.DestroyStructure(pData, typeof(DWTOEXT_OPERATION_HISTORY_DATA));
+					long time = ((long)entry.tmOperate.dwHighDateTime << 32) | (uint)entry.tmOperate.dwLowDateTime;
+					Console.WriteLine("{0}\t{1:yyyy-MM-dd HH:mm:ss}\t{2}\t{3}\t{4}", entry.name, DateTime.FromFileTime(time), entry.userName, entry.operation, entry.client);
+				}
+				Console.WriteLine("entries: {0}{1}", result.count, result.exceeded ? " (more exceeded --max)" : string.Empty);
+				history.CloseHistoryWindow(new IntPtr(1));
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(pCondition);
+				Marshal.FreeHGlobal(pResult);
+				Marshal.FreeHGlobal(pData);
+				Marshal.Release(tray);
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// The option's date (local time), or the default when it is not given.
+		/// </summary>
+		private static DateTime DateOption(string name, DateTime defaultValue)
+		{
+			string text = Option(name, string.Empty);
+			return text.Length == 0 ? defaultValue : DateTime.Parse(text, CultureInfo.InvariantCulture);
+		}
+
+		private static System.Runtime.InteropServices.FILETIME ToFileTime(DateTime time)
+		{
+			long value = time == DateTime.MinValue ? 0 : time == DateTime.MaxValue ? DateTime.MaxValue.ToFileTimeUtc() : time.ToFileTime();
+			System.Runtime.InteropServices.FILETIME fileTime;
+			fileTime.dwHighDateTime = (int)(value >> 32);
+			fileTime.dwLowDateTime = (int)value;
+			return fileTime;
 		}
 		#endregion
 

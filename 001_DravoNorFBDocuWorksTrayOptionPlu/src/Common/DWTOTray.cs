@@ -11,7 +11,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 	/// </summary>
 	[ComVisible(false)]
 	[ClassInterface(ClassInterfaceType.None)]
-	public class DWTOTray : IDWTOExtTray2, IDWTOSeed
+	public class DWTOTray : IDWTOExtTray2, IDWTOSeed, IDWTOExtTrayOperationHistory2
 	{
 		#region 定義
 		/// <summary>
@@ -150,6 +150,116 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 		public void GetLocator(out string pLocator)
 		{
 			this.customTray.GetLocator(out pLocator);
+		}
+		#endregion
+
+		#region IDWTOExtTray2 ファイル操作
+		/// <summary>
+		/// トレイのファイルを列挙する
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウのハンドル</param>
+		/// <param name="ppEnum">ファイルシードの列挙が格納される領域</param>
+		/// <param name="pCallback">Callback用オブジェクト</param>
+		public void EnumSeeds(IntPtr hwndOwner, out IDWTOEnumSeed ppEnum, object pCallback)
+		{
+			List<DWTOFile> seedList = new List<DWTOFile>();
+			this.customTray.GetTrayStatus(this, hwndOwner, seedList, pCallback);
+			ppEnum = new DWTOEnumSeed(seedList);
+		}
+
+		/// <summary>
+		/// ローカルファイルをトレイに追加する
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウのハンドル</param>
+		/// <param name="srcPath">ローカルファイルのパス</param>
+		/// <param name="bMove">追加後に元ファイルを削除するかどうか</param>
+		/// <param name="ppvObj">追加したファイルのシードが格納される領域</param>
+		/// <param name="pCallback">Callback用オブジェクト</param>
+		public void AddFile(IntPtr hwndOwner, string srcPath, bool bMove, out IntPtr ppvObj, object pCallback)
+		{
+			DWTOFile file = this.customTray.PushFile(this, hwndOwner, srcPath, bMove, pCallback);
+			ppvObj = Marshal.GetComInterfaceForObject(file, typeof(IDWTOSeed));
+		}
+
+		/// <summary>
+		/// 他のトレイのファイルシードをこのトレイへ移動する
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウのハンドル</param>
+		/// <param name="pSeed">移動元のファイルシード</param>
+		/// <param name="ppvObj">移動後のファイルのシードが格納される領域</param>
+		/// <param name="pCallback">Callback用オブジェクト</param>
+		public void MoveSeed(IntPtr hwndOwner, object pSeed, out IntPtr ppvObj, object pCallback)
+		{
+			// このプラグインのファイルシード以外は移動できない
+			IDWTOFileInfo fileInfo = pSeed as IDWTOFileInfo;
+			if (fileInfo == null)
+			{
+				ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
+			}
+			DWTOFile file = this.customTray.MoveObject(this, hwndOwner, fileInfo, pCallback);
+			ppvObj = Marshal.GetComInterfaceForObject(file, typeof(IDWTOSeed));
+		}
+		#endregion
+
+		#region IDWTOExtTrayOperationHistory2 メソッド
+		/// <summary>
+		/// 操作履歴ウィンドウを開く
+		/// </summary>
+		/// <param name="hwndOwner">操作履歴ウィンドウのハンドル</param>
+		public void OpenHistoryWindow(IntPtr hwndOwner)
+		{
+			this.customTray.OpenHistoryWindow(hwndOwner);
+		}
+
+		/// <summary>
+		/// 条件を指定して操作履歴を取得する
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウハンドル</param>
+		/// <param name="pCondition">抽出条件(DWTOEXT_OPERATION_HISTORY_CONDITION)</param>
+		/// <param name="pResult">取得結果(DWTOEXT_OPERATION_HISTORY_GET_RESULT)</param>
+		public void GetHistory(IntPtr hwndOwner, IntPtr pCondition, IntPtr pResult)
+		{
+			this.customTray.GetHistory(hwndOwner, pCondition, pResult);
+		}
+
+		/// <summary>
+		/// NTH番目の操作履歴のデータを取得する
+		/// </summary>
+		/// <param name="nth">1からはじまるインデックス番号</param>
+		/// <param name="pData">操作履歴データ(DWTOEXT_OPERATION_HISTORY_DATA)</param>
+		public void GetNthHistoryData(uint nth, IntPtr pData)
+		{
+			this.customTray.GetNthHistoryData(nth, pData);
+		}
+
+		/// <summary>
+		/// 操作履歴ウィンドウを閉じる
+		/// </summary>
+		/// <param name="hwndOwner">操作履歴ウィンドウのハンドル</param>
+		public void CloseHistoryWindow(IntPtr hwndOwner)
+		{
+			this.customTray.CloseHistoryWindow(hwndOwner);
+		}
+
+		/// <summary>
+		/// 操作履歴のヘルプを開く
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウハンドル</param>
+		public void ShowHistoryWindowHelp(IntPtr hwndOwner)
+		{
+			this.customTray.ShowHistoryWindowHelp();
+		}
+
+		/// <summary>
+		/// 操作履歴を全件のデータとともに取得する
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウハンドル</param>
+		/// <param name="pCondition">抽出条件(DWTOEXT_OPERATION_HISTORY_CONDITION)</param>
+		/// <param name="pData">操作履歴データ(DWTOEXT_OPERATION_HISTORY_DATA)の配列の格納領域</param>
+		/// <param name="pResult">取得結果(DWTOEXT_OPERATION_HISTORY_GET_RESULT)</param>
+		public void GetHistoryWithData(IntPtr hwndOwner, IntPtr pCondition, IntPtr pData, IntPtr pResult)
+		{
+			this.customTray.GetHistoryWithData(hwndOwner, pCondition, pData, pResult);
 		}
 		#endregion
 

@@ -1,5 +1,6 @@
 namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 {
+	using System;
 	using System.Runtime.InteropServices;
 	
 	/// <summary>
@@ -21,5 +22,34 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 		/// </summary>
 		/// <param name="pLocator">フォルダロケータ</param>
 		void GetLocator([MarshalAs(UnmanagedType.BStr)] out string pLocator);
+
+		#region ファイル操作
+		/// <summary>
+		/// トレイのファイルを列挙する。
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウハンドル</param>
+		/// <param name="ppEnum">ファイルシードの列挙</param>
+		/// <param name="pCallback">コールバック</param>
+		void EnumSeeds([In] IntPtr hwndOwner, out IDWTOEnumSeed ppEnum, [In, MarshalAs(UnmanagedType.IUnknown)] object pCallback);
+
+		/// <summary>
+		/// ローカルファイルをトレイに追加する。
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウハンドル</param>
+		/// <param name="srcPath">ローカルファイルのパス</param>
+		/// <param name="bMove">追加後に元ファイルを削除するかどうか</param>
+		/// <param name="ppvObj">追加したファイルのシード(IDWTOSeed)</param>
+		/// <param name="pCallback">コールバック</param>
+		void AddFile([In] IntPtr hwndOwner, [In, MarshalAs(UnmanagedType.BStr)] string srcPath, [In, MarshalAs(UnmanagedType.Bool)] bool bMove, out IntPtr ppvObj, [In, MarshalAs(UnmanagedType.IUnknown)] object pCallback);
+
+		/// <summary>
+		/// 他のトレイのファイルシードをこのトレイへ移動する。
+		/// </summary>
+		/// <param name="hwndOwner">親ウィンドウハンドル</param>
+		/// <param name="pSeed">移動元のファイルシード</param>
+		/// <param name="ppvObj">移動後のファイルのシード(IDWTOSeed)</param>
+		/// <param name="pCallback">コールバック</param>
+		void MoveSeed([In] IntPtr hwndOwner, [In, MarshalAs(UnmanagedType.IUnknown)] object pSeed, out IntPtr ppvObj, [In, MarshalAs(UnmanagedType.IUnknown)] object pCallback);
+		#endregion
 	}
 }

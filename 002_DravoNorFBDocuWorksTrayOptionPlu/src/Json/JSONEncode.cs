@@ -14,7 +14,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Js
         /// </summary>
         private static readonly string[,] Markers = new string[,]
         {
-            { ";", Constant.SEMICOLON },
+            { Constant.Colon, Constant.SEMICOLON },
             { Constant.Comma, Constant.COMMA },
             { Constant.LeftBraces, Constant.LEFTBRACES },
             { Constant.RightBraces, Constant.RIGHTBRACES },

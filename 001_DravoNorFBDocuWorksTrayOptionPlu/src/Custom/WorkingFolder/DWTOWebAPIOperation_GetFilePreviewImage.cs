@@ -67,9 +67,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// </summary>
         protected override void DoWork()
         {
-            //プレビュー画像の取得は未対応
-            DWTOTray.ThrowExceptionForHResult( unchecked((int)0x80004001));
-
             // Kept in the same shape as the other operations: one login retry on a lost session,
             // other service codes mapped for the common API type.
             try
