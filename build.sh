@@ -15,7 +15,7 @@ runner=$(find "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')" 
 mkdir -p out
 rm -f out/tests.xml
 export MONO_IOMAP=all
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/DWTO.Tests/DWTO.Tests.dll -noshadow -xml out/tests.xml
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/DWTO.Tests/DWTO.Tests.dll -noshadow -parallel none -xml out/tests.xml
 rc=$?
 
 if [ -f out/tests.xml ]; then

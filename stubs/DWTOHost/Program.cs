@@ -3,7 +3,9 @@
 namespace DWTOHost
 {
 	using System;
+	using System.Collections.Generic;
 	using System.Globalization;
+	using System.IO;
 	using System.Reflection;
 	using System.Runtime.InteropServices;
 	using System.Threading;
@@ -16,7 +18,11 @@ namespace DWTOHost
 	{
 		private const string Usage = "usage: DWTOHost setup --server URL --polling URL [--help FILE] | unregister | caps"
 			+ " | create TRAYFILE | help | menu | watch TRAYFILE SECONDS"
-			+ " | history TRAYFILE [--from DATE] [--to DATE] [--max N]   [--locale ja-JP]";
+			+ " | history TRAYFILE [--from DATE] [--to DATE] [--max N]"
+			+ " | list TRAYFILE | add TRAYFILE LOCALFILE [--move] | copy TRAYFILE NAME DIR | move TRAYFILE NAME DIR"
+			+ " | transfer SRCTRAYFILE NAME DSTTRAYFILE | thumb TRAYFILE NAME OUT.bmp [CX CY] | preview TRAYFILE NAME PAGE OUT.bmp"
+			+ " | open TRAYFILE NAME"
+			+ " | notify TRAYFILE SECONDS   [--locale ja-JP]";
 
 		/// <summary>
 		/// Listener interval the host asks for when the module has none of its own (ms).
@@ -64,6 +70,22 @@ namespace DWTOHost
 						return Watch();
 					case "history":
 						return History();
+					case "list":
+						return List();
+					case "add":
+						return Add();
+					case "copy":
+					case "move":
+						return CopyOut(args[0] == "move");
+					case "transfer":
+						return Transfer();
+					case "thumb":
+					case "preview":
+						return ImageOut(args[0] == "preview");
+					case "open":
+						return Open();
+					case "notify":
+						return Notify();
 					default:
 						Console.Error.WriteLine(Usage);
 						return 2;
@@ -78,6 +100,18 @@ namespace DWTOHost
 			{
 				Console.WriteLine("failed: {0}", ex.InnerException.Message);
 				return 1;
+			}
+			catch (ArgumentException ex)
+			{
+				Console.Error.WriteLine(ex.Message);
+				return 2;
+			}
+			finally
+			{
+				// The host releases the plug-in before it exits: its finalizers sign out while the process still runs.
+				trayModule = null;
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
 			}
 		}
 
@@ -95,6 +129,8 @@ namespace DWTOHost
 				using (RegistryKey key = Registry.LocalMachine.CreateSubKey(HostKey))
 				{
 					key.SetValue("HelpFilePath", System.IO.Path.GetFullPath(help));
+					Console.WriteLine(@"HKLM\{0}", HostKey);
+					Console.WriteLine("  HelpFilePath = {0}", key.GetValue("HelpFilePath"));
 				}
 			}
 			CallRegistration(typeof(ComRegisterFunctionAttribute));
@@ -185,6 +221,8 @@ namespace DWTOHost
 			trayObject.GetCabinetID(out cabinet);
 			trayObject.GetLocator(out locator);
 			Console.WriteLine("tray: cabinet {0}, folder {1}", cabinet, locator);
+			// The host shows the tray's files first, which signs in to its cabinet.
+			Console.WriteLine("files: {0}", EnumFiles(trayObject).Count);
 
 			uint interval = HostInterval;
 			if ((caps & (uint)DWTOEXT_PLUGIN_CAPS.DWTOEXT_CAPS_INTERVALMODULE) != 0)
@@ -233,10 +271,9 @@ namespace DWTOHost
 				for (uint nth = 1; nth <= result.count; nth++)
 				{
 					history.GetNthHistoryData(nth, pData);
-					DWTOEXT_OPERATION_HISTORY_DATA entry = (DWTOEXT_OPERATION_HISTORY_DATA)Marshal.PtrToStructure(pData, typeof(DWTOEXT_OPERATION_HISTORY_DATA));
-					Marshal.DestroyStructure(pData, typeof(DWTOEXT_OPERATION_HISTORY_DATA));
-					long time = ((long)entry.tmOperate.dwHighDateTime << 32) | (uint)entry.tmOperate.dwLowDateTime;
-					Console.WriteLine("{0}\t{1:yyyy-MM-dd HH:mm:ss}\t{2}\t{3}\t{4}", entry.name, DateTime.FromFileTime(time), entry.userName, entry.operation, entry.client);
+					long time = Marshal.ReadInt64(pData, Marshal.OffsetOf(typeof(DWTOEXT_OPERATION_HISTORY_DATA), "tmOperate").ToInt32());
+					Console.WriteLine("{0}\t{1:yyyy-MM-dd HH:mm:ss}\t{2}\t{3}\t{4}", HistoryField(pData, "name"), DateTime.FromFileTime(time),
+						HistoryField(pData, "userName"), HistoryField(pData, "operation"), HistoryField(pData, "client"));
 				}
 				Console.WriteLine("entries: {0}{1}", result.count, result.exceeded ? " (more exceeded --max)" : string.Empty);
 				history.CloseHistoryWindow(new IntPtr(1));
@@ -249,6 +286,14 @@ namespace DWTOHost
 				Marshal.Release(tray);
 			}
 			return 0;
+		}
+
+		/// <summary>
+		/// A BSTR field of a DWTOEXT_OPERATION_HISTORY_DATA, read by offset (Mono's PtrToStructure cannot read BSTR fields).
+		/// </summary>
+		private static string HistoryField(IntPtr pData, string name)
+		{
+			return Marshal.PtrToStringBSTR(Marshal.ReadIntPtr(pData, Marshal.OffsetOf(typeof(DWTOEXT_OPERATION_HISTORY_DATA), name).ToInt32()));
 		}
 
 		/// <summary>
@@ -267,6 +312,277 @@ namespace DWTOHost
 			fileTime.dwHighDateTime = (int)(value >> 32);
 			fileTime.dwLowDateTime = (int)value;
 			return fileTime;
+		}
+		#endregion
+
+		#region tray and file jobs
+		/// <summary>
+		/// Job 9: the tray's files, each with its file data, creator and icon type name.
+		/// </summary>
+		private static int List()
+		{
+			int count = 0;
+			foreach (IDWTOExtFile file in EnumFiles(OpenTray(Argument(1))))
+			{
+				PrintFile(file);
+				count++;
+			}
+			Console.WriteLine("files: {0}", count);
+			return 0;
+		}
+
+		/// <summary>
+		/// Job 13: uploads a local file into the tray (--move deletes the local file afterwards).
+		/// </summary>
+		private static int Add()
+		{
+			IntPtr seed;
+			OpenTray(Argument(1)).AddFile(IntPtr.Zero, Path.GetFullPath(Argument(2)), Array.IndexOf(arguments, "--move") > 0, out seed, new HostCallback());
+			PrintFile((IDWTOExtFile)SeedObject(seed));
+			Console.WriteLine("local file {0}", File.Exists(Argument(2)) ? "kept" : "deleted");
+			return 0;
+		}
+
+		/// <summary>
+		/// Job 12: drags a file out of the tray into a folder, as a copy (Duplicate) or moved (Move).
+		/// </summary>
+		private static int CopyOut(bool move)
+		{
+			IDWTOExtFile file = FindFile(OpenTray(Argument(1)), Argument(2));
+			string destination = Path.Combine(Path.GetFullPath(Argument(3)), Argument(2));
+			string result;
+			if (move)
+			{
+				file.Move(destination, out result, new HostCallback());
+			}
+			else
+			{
+				file.Duplicate(destination, out result, new HostCallback());
+			}
+			Console.WriteLine("{0}: {1}", move ? "moved to" : "copied to", result);
+			return 0;
+		}
+
+		/// <summary>
+		/// Job 14: moves a file of one tray into another tray on the server.
+		/// </summary>
+		private static int Transfer()
+		{
+			DWTOModule module = trayModule = CreateModule();
+			IDWTOExtFile file = FindFile(OpenTray(module, Argument(1)), Argument(2));
+			IntPtr seed;
+			OpenTray(module, Argument(3)).MoveSeed(IntPtr.Zero, file, out seed, new HostCallback());
+			PrintFile((IDWTOExtFile)SeedObject(seed));
+			return 0;
+		}
+
+		/// <summary>
+		/// Job 11: a file's thumbnail (cached by the plug-in) or one page's preview, written as a .bmp file.
+		/// </summary>
+		private static int ImageOut(bool preview)
+		{
+			IDWTOExtFile file = FindFile(OpenTray(Argument(1)), Argument(2));
+			string output;
+			IntPtr dib;
+			if (preview)
+			{
+				DWTOEXT_PREVIEWIMAGE data = new DWTOEXT_PREVIEWIMAGE();
+				data.nPage = uint.Parse(Argument(3), CultureInfo.InvariantCulture);
+				data = GetData(file, DWTOEXT_DATATYPE.DWTOEXT_DATATYPE_PREVIEWIMAGE, data);
+				output = Argument(4);
+				dib = data.hDib;
+			}
+			else
+			{
+				DWTOEXT_THUMBIMAGE data = new DWTOEXT_THUMBIMAGE();
+				bool size = arguments.Length > 5 && !arguments[4].StartsWith("--", StringComparison.Ordinal);
+				data.cx = size ? int.Parse(Argument(4), CultureInfo.InvariantCulture) : 96;
+				data.cy = size ? int.Parse(Argument(5), CultureInfo.InvariantCulture) : 96;
+				data = GetData(file, DWTOEXT_DATATYPE.DWTOEXT_DATATYPE_THUMBIMAGE, data);
+				output = Argument(3);
+				dib = data.hDib;
+			}
+			if (dib == IntPtr.Zero)
+			{
+				Console.WriteLine("no image");
+				return 1;
+			}
+			// A packed DIB: BITMAPINFOHEADER (biSize, biWidth, biHeight, ..., biSizeImage at 20) and the pixels.
+			int headerSize = Marshal.ReadInt32(dib);
+			byte[] bits = new byte[headerSize + Marshal.ReadInt32(dib, 20)];
+			Marshal.Copy(dib, bits, 0, bits.Length);
+			Marshal.FreeHGlobal(dib);
+			using (BinaryWriter writer = new BinaryWriter(File.Create(output)))
+			{
+				writer.Write((byte)'B');
+				writer.Write((byte)'M');
+				writer.Write(14 + bits.Length);
+				writer.Write(0);
+				writer.Write(14 + headerSize);
+				writer.Write(bits);
+			}
+			Console.WriteLine("{0}: {1} x {2} DIB written to {3}", preview ? "preview" : "thumbnail", BitConverter.ToInt32(bits, 4), BitConverter.ToInt32(bits, 8), output);
+			return 0;
+		}
+
+		/// <summary>
+		/// Job 15: opens a file read-only or checked out, as the settings' open mode says.
+		/// </summary>
+		private static int Open()
+		{
+			IDWTOExtFile file = FindFile(OpenTray(Argument(1)), Argument(2));
+			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(DWTOFile.OpenFileRegisterInfo.ASSIGN_APPKEYROOT))
+			{
+				Console.WriteLine("open mode: {0}", key == null ? "(not set)" : key.GetValue(DWTOFile.OpenFileRegisterInfo.OPENFILEMODE_KEY, "(not set)"));
+			}
+			((IDWTOExtFile3)file).Open(IntPtr.Zero, new HostCallback());
+			Console.WriteLine("opened");
+			return 0;
+		}
+
+		/// <summary>
+		/// The module stays loaded while its trays and files are used, as in the host (its finalizer closes the monitor and signs out).
+		/// </summary>
+		private static DWTOModule trayModule;
+
+		private static IDWTOExtTray2 OpenTray(string trayFile)
+		{
+			trayModule = CreateModule();
+			return OpenTray(trayModule, trayFile);
+		}
+
+		/// <summary>
+		/// GetTray from the tray file's persisted data.
+		/// </summary>
+		private static IDWTOExtTray2 OpenTray(DWTOModule module, string trayFile)
+		{
+			IntPtr tray;
+			((IDWTOExtModule)module).GetTray(TrayFile.Load(trayFile), out tray);
+			return (IDWTOExtTray2)SeedObject(tray);
+		}
+
+		private static object SeedObject(IntPtr seed)
+		{
+			object value = Marshal.GetObjectForIUnknown(seed);
+			Marshal.Release(seed);
+			return value;
+		}
+
+		/// <summary>
+		/// The tray's file seeds, through its enumerator's Next until it hands back no seed.
+		/// </summary>
+		private static List<IDWTOExtFile> EnumFiles(IDWTOExtTray2 tray)
+		{
+			IDWTOEnumSeed seeds;
+			tray.EnumSeeds(IntPtr.Zero, out seeds, new HostCallback());
+			List<IDWTOExtFile> files = new List<IDWTOExtFile>();
+			IntPtr seed;
+			for (seeds.Next(out seed); seed != IntPtr.Zero; seeds.Next(out seed))
+			{
+				files.Add((IDWTOExtFile)SeedObject(seed));
+			}
+			return files;
+		}
+
+		private static IDWTOExtFile FindFile(IDWTOExtTray2 tray, string name)
+		{
+			foreach (IDWTOExtFile file in EnumFiles(tray))
+			{
+				if (GetData(file, DWTOEXT_DATATYPE.DWTOEXT_DATATYPE_FILEDATA, new DWTOEXT_FILEDATA()).name == name)
+				{
+					return file;
+				}
+			}
+			throw new ArgumentException("no file named " + name);
+		}
+
+		private static void PrintFile(IDWTOExtFile file)
+		{
+			DWTOEXT_FILEDATA data = GetData(file, DWTOEXT_DATATYPE.DWTOEXT_DATATYPE_FILEDATA, new DWTOEXT_FILEDATA());
+			DWTOEXT_FILEUSERINFO user = GetData(file, DWTOEXT_DATATYPE.DWTOEXT_DATATYPE_FILEUSERINFO, new DWTOEXT_FILEUSERINFO());
+			DWTOEXT_FILEICON icon = new DWTOEXT_FILEICON();
+			icon.flags = DWTO_FILEATA_ITEM.DWTO_FILE_TYPENAME;
+			icon = GetData(file, DWTOEXT_DATATYPE.DWTOEXT_DATATYPE_ICON, icon);
+			Console.WriteLine("{0}\t{1} bytes\tid {2}\tby {3}\tcreated {4:yyyy-MM-dd HH:mm:ss}\tmodified {5:yyyy-MM-dd HH:mm:ss}\ttype {6}",
+				data.name, ((long)data.szHigh << 32) | data.szLow, data.id, user.createUser, ToDateTime(data.tmCreate), ToDateTime(data.tmLastWrite), icon.typeName);
+		}
+
+		/// <summary>
+		/// GetFileData into host memory holding the structure (sz and the fields the host fills in).
+		/// </summary>
+		private static unsafe T GetData<T>(IDWTOExtFile file, DWTOEXT_DATATYPE type, T data) where T : struct
+		{
+			int size = Marshal.SizeOf(typeof(T));
+			IntPtr memory = Marshal.AllocHGlobal(size);
+			try
+			{
+				Marshal.StructureToPtr(data, memory, false);
+				Marshal.WriteInt32(memory, size);
+				file.GetFileData(type, (DWTOEXT_BASEDATA*)memory, null);
+				data = (T)ReadStructure(memory, typeof(T));
+				Marshal.DestroyStructure(memory, typeof(T));
+				return data;
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(memory);
+			}
+		}
+
+		/// <summary>
+		/// Marshal.PtrToStructure member by member: Mono cannot read a structure's BSTR members from native memory.
+		/// </summary>
+		private static object ReadStructure(IntPtr memory, Type type)
+		{
+			object data = Activator.CreateInstance(type);
+			foreach (FieldInfo field in type.GetFields())
+			{
+				IntPtr member = new IntPtr(memory.ToInt64() + Marshal.OffsetOf(type, field.Name).ToInt64());
+				if (field.FieldType != typeof(string))
+				{
+					field.SetValue(data, Marshal.PtrToStructure(member, field.FieldType));
+				}
+				else if (Marshal.ReadIntPtr(member) != IntPtr.Zero)
+				{
+					field.SetValue(data, Marshal.PtrToStringBSTR(Marshal.ReadIntPtr(member)));
+				}
+			}
+			return data;
+		}
+
+		private static DateTime ToDateTime(System.Runtime.InteropServices.FILETIME time)
+		{
+			return DateTime.FromFileTime(((long)time.dwHighDateTime << 32) | (uint)time.dwLowDateTime);
+		}
+		#endregion
+
+		#region notify
+		/// <summary>
+		/// Seconds between two reads of the tray's update flag and error code.
+		/// </summary>
+		private const int NotifyReadSeconds = 5;
+
+		/// <summary>
+		/// Change notification for a tray window of the host's own (its process id stands for the window handle).
+		/// </summary>
+		private static int Notify()
+		{
+			IDWTOExtTray2 tray = OpenTray(Argument(1));
+			int seconds = int.Parse(Argument(2), CultureInfo.InvariantCulture);
+			IntPtr window = new IntPtr(System.Diagnostics.Process.GetCurrentProcess().Id);
+			tray.StartNotify(window);
+			Console.WriteLine("notification started for window 0x{0:X}, {1} s", window.ToInt64(), seconds);
+			for (int waited = 0; waited < seconds; waited += NotifyReadSeconds)
+			{
+				Thread.Sleep(Math.Min(NotifyReadSeconds, seconds - waited) * 1000);
+				bool updated;
+				int errorCode;
+				tray.GetNotifyStatus(out updated, out errorCode);
+				Console.WriteLine("{0:HH:mm:ss} updated: {1}, error code: 0x{2:X8}", DateTime.Now, updated, errorCode);
+			}
+			tray.StopNotify();
+			Console.WriteLine("notification stopped");
+			return 0;
 		}
 		#endregion
 

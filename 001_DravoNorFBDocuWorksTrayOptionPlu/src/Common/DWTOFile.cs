@@ -282,12 +282,34 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 		#endregion
 
 		#region 内部処理
+		/// <summary>
+		/// Marshal.PtrToStructureと同様にホストの構造体を読み込む。
+		/// MonoはBSTRメンバを持つ構造体をネイティブメモリから読み込めないため、メンバごとに読み込む。
+		/// </summary>
+		private static object PtrToHostData(IntPtr ptr, Type structureType)
+		{
+			object data = Activator.CreateInstance(structureType);
+			foreach (FieldInfo field in structureType.GetFields())
+			{
+				IntPtr pField = new IntPtr(ptr.ToInt64() + Marshal.OffsetOf(structureType, field.Name).ToInt64());
+				if (field.FieldType != typeof(string))
+				{
+					field.SetValue(data, Marshal.PtrToStructure(pField, field.FieldType));
+				}
+				else if (Marshal.ReadIntPtr(pField) != IntPtr.Zero)
+				{
+					field.SetValue(data, Marshal.PtrToStringBSTR(Marshal.ReadIntPtr(pField)));
+				}
+			}
+			return data;
+		}
+
 		unsafe void GetFileIconInfo(DWTOEXT_BASEDATA* pData)
 		{
 			//引数をアンマネージ化されたメモリに書き込む
 			DWTOEXT_FILEICON data =
 				(DWTOEXT_FILEICON)
-				Marshal.PtrToStructure(new IntPtr(pData),
+				PtrToHostData(new IntPtr(pData),
 				typeof(DWTOEXT_FILEICON));
 			// The host sets flags to say which fields it wants; only those fields are overwritten,
 			// and every other field is written back exactly as it was read.
@@ -311,7 +333,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 			//引数をアンマネージ化されたメモリに書き込む
 			DWTOEXT_FILEDATA data =
 				(DWTOEXT_FILEDATA)
-				Marshal.PtrToStructure(new IntPtr(pData),
+				PtrToHostData(new IntPtr(pData),
 				typeof(DWTOEXT_FILEDATA));
 			// The caller's sz is kept, presumably the struct size the host expects, and every
 			// other field is replaced with the stored file data.
@@ -325,7 +347,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 			//引数をアンマネージ化されたメモリに書き込む
 			DWTOEXT_FILEUSERINFO data =
 				(DWTOEXT_FILEUSERINFO)
-				Marshal.PtrToStructure(new IntPtr(pData),
+				PtrToHostData(new IntPtr(pData),
 				typeof(DWTOEXT_FILEUSERINFO));
 			data.createUser = fileUser.createUser;
 			Marshal.StructureToPtr(data, new IntPtr(pData), false);
@@ -336,7 +358,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 			//引数をアンマネージ化されたメモリに書き込む
 			DWTOEXT_METADATA data =
 				(DWTOEXT_METADATA)
-				Marshal.PtrToStructure(new IntPtr(pData),
+				PtrToHostData(new IntPtr(pData),
 				typeof(DWTOEXT_METADATA));
 			data.dataValue = FileID;
 			Marshal.StructureToPtr(data, new IntPtr(pData), false);

@@ -263,6 +263,35 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 		}
 		#endregion
 
+		#region IDWTOExtTray2 変更通知
+		/// <summary>
+		/// トレイのウィンドウへの変更通知を開始する
+		/// </summary>
+		/// <param name="hwndTray">トレイのウィンドウハンドル</param>
+		public void StartNotify(IntPtr hwndTray)
+		{
+			this.customTray.StartNotify(hwndTray);
+		}
+
+		/// <summary>
+		/// 変更通知を停止する
+		/// </summary>
+		public void StopNotify()
+		{
+			this.customTray.StopNotify();
+		}
+
+		/// <summary>
+		/// 更新が届いたか(読むと戻る)と最後のポーリングエラーコードを取得する
+		/// </summary>
+		/// <param name="pUpdated">更新が届いたか</param>
+		/// <param name="pErrorCode">最後のポーリングエラーコード</param>
+		public void GetNotifyStatus(out bool pUpdated, out int pErrorCode)
+		{
+			this.customTray.GetNotifyStatus(out pUpdated, out pErrorCode);
+		}
+		#endregion
+
 		#region アイコン情報
 		/// <summary>
 		/// ファイル名からアイコン情報を取得する(種類名はファイル拡張子)

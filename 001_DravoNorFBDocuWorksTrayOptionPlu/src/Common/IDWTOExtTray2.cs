@@ -51,5 +51,25 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 		/// <param name="pCallback">コールバック</param>
 		void MoveSeed([In] IntPtr hwndOwner, [In, MarshalAs(UnmanagedType.IUnknown)] object pSeed, out IntPtr ppvObj, [In, MarshalAs(UnmanagedType.IUnknown)] object pCallback);
 		#endregion
+
+		#region 変更通知
+		/// <summary>
+		/// トレイのウィンドウへの変更通知を開始する。
+		/// </summary>
+		/// <param name="hwndTray">トレイのウィンドウハンドル</param>
+		void StartNotify([In] IntPtr hwndTray);
+
+		/// <summary>
+		/// 変更通知を停止する。
+		/// </summary>
+		void StopNotify();
+
+		/// <summary>
+		/// 更新が届いたか(読むと戻る)と最後のポーリングエラーコードを取得する。
+		/// </summary>
+		/// <param name="pUpdated">更新が届いたか</param>
+		/// <param name="pErrorCode">最後のポーリングエラーコード</param>
+		void GetNotifyStatus([MarshalAs(UnmanagedType.Bool)] out bool pUpdated, out int pErrorCode);
+		#endregion
 	}
 }

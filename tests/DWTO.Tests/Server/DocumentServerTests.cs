@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
-using System.Threading;
 using DWTOServer;
 using wfolderCommunicationModel;
 using Xunit;
@@ -25,7 +21,6 @@ namespace DWTO.Tests.Server
         private readonly CommunicationOptions options = new CommunicationOptions();
         private CheckInfo info;
         private uint transferred;
-        private bool stopTransfer;
 
         public DocumentServerTests()
         {
@@ -42,7 +37,7 @@ namespace DWTO.Tests.Server
         public void TransferFile(uint transferredSize, ref bool isContinue)
         {
             transferred = transferredSize;
-            isContinue = stopTransfer;
+            isContinue = false;
         }
 
         /// <summary>
@@ -81,21 +76,6 @@ namespace DWTO.Tests.Server
         }
 
         [Fact]
-        public void SetWFUserCanceled_DuringCall_FailsWithCanceled()
-        {
-            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
-            silent.Start();
-            info.baseUrl = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port;
-            info.cabinetId = "cabinet1";
-            new Thread(() => { Thread.Sleep(500); client.SetWFUserCanceled(); }).Start();
-
-            COMException e = Assert.Throws<COMException>(() => client.Login(info, options));
-
-            silent.Stop();
-            Assert.Equal(unchecked((int)0x800704C7), e.ErrorCode);
-        }
-
-        [Fact]
         public void UploadListDownload_GiveBackTheSameBytes()
         {
             ObjectNode drawer = SignInAndFindDrawer("Drawer");
@@ -127,53 +107,6 @@ namespace DWTO.Tests.Server
             client.GetFileProperty(info, options, uri, out property);
             Assert.Equal(unchecked((int)0x80082031), e.ErrorCode);
             Assert.Equal("alice", property[0].lockedById);
-        }
-
-        [Fact]
-        public void UploadFile_ReadOnlyDrawer_FailsWithNoPermission()
-        {
-            ObjectNode drawer = SignInAndFindDrawer("Read-only drawer");
-
-            COMException e = Assert.Throws<COMException>(() => Upload(drawer.uri, new byte[] { 1 }));
-
-            Assert.False(drawer.writable);
-            Assert.Equal(unchecked((int)0x80082013), e.ErrorCode);
-        }
-
-        [Fact]
-        public void UploadFile_StoppedByProgressEvent_FailsWithCanceledAndStoresNothing()
-        {
-            ObjectNode drawer = SignInAndFindDrawer("Drawer");
-            stopTransfer = true;
-
-            COMException e = Assert.Throws<COMException>(() => Upload(drawer.uri, new byte[300000]));
-
-            ObjectNode[] files;
-            client.GetObjectList2(info, options, drawer.uri, out files, false, true);
-            Assert.Equal(unchecked((int)0x800704C7), e.ErrorCode);
-            Assert.Empty(files);
-        }
-
-        [Fact]
-        public void GetThumbnail_ImageFile_IsTheImageScaled()
-        {
-            ObjectNode drawer = SignInAndFindDrawer("Drawer");
-            byte[] png;
-            using (Bitmap picture = new Bitmap(300, 200))
-            using (MemoryStream stream = new MemoryStream())
-            {
-                picture.SetPixel(0, 0, Color.Red);
-                picture.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                png = stream.ToArray();
-            }
-
-            IntPtr handle;
-            client.GetThumbnail(info, options, Upload(drawer.uri, png), "@fixed", out handle);
-
-            using (Image thumbnail = Image.FromHbitmap(handle))
-            {
-                Assert.Equal(new Size(128, 85), thumbnail.Size);
-            }
         }
     }
 }

@@ -399,9 +399,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			// "C:\x\1" from matching "C:\x\10\f".
 			string localPath = Path.Combine(folderPath, fileName);
 			string fullFolderPath = Path.GetFullPath(folderPath);
-			if (!fullFolderPath.EndsWith(@"\"))
+			if (!fullFolderPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
 			{
-				fullFolderPath += @"\";
+				fullFolderPath += Path.DirectorySeparatorChar;
 			}
 			string fullPath = Path.GetFullPath(localPath);
 			if (!fullPath.StartsWith(fullFolderPath, StringComparison.OrdinalIgnoreCase))
@@ -567,7 +567,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		{
 			// "C:\t\a.xdw" gives "C:\t\", keeping the separator so callers can append a bare name.
 			// With no '\', the result is empty.
-			return file.Substring(0, file.LastIndexOf('\\') + 1);
+			return file.Substring(0, file.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 		}
 		#endregion
 	}
@@ -599,9 +599,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			set
 			{
 				// value must not be null. The trailing '\' lets callers append a name directly.
-				if (!value.EndsWith(@"\"))
+				if (!value.EndsWith(Path.DirectorySeparatorChar.ToString()))
 				{
-					value += @"\";
+					value += Path.DirectorySeparatorChar;
 				}
 				cacheFolderPath = value;
 			}
@@ -653,9 +653,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		{
 			set
 			{
-				if (!value.EndsWith(@"\"))
+				if (!value.EndsWith(Path.DirectorySeparatorChar.ToString()))
 				{
-					value += @"\";
+					value += Path.DirectorySeparatorChar;
 				}
 				DWTOThumbCache.cacheFolderPath = value;
 			}

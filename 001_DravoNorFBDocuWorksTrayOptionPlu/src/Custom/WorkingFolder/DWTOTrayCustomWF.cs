@@ -101,6 +101,69 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		}
 		#endregion
 
+		#region IDWTOExtTray2 変更通知
+		/// <summary>
+		/// このトレイの通知チャネル(通知していなければnull)
+		/// </summary>
+		private string pushChannel;
+
+		/// <summary>
+		/// サインインしたユーザーでトレイのフォルダの変更通知を購読し、通知先にトレイのウィンドウを登録する
+		/// </summary>
+		/// <param name="hwndTray">トレイのウィンドウハンドル</param>
+		public void StartNotify(IntPtr hwndTray)
+		{
+			DWTOTray.ThrowExceptionForHResult(DWTOWebAPIOperation.Approve(hwndTray, this.urlInfo, null));
+			DWTOPushOperation push = DWTOPushOperation.GetInstance();
+			if (!push.IsConnected)
+			{
+				AuthInfo authInfo = new AuthInfo();
+				authInfo.userId = DWTOWebAPIOperation.AuthInfo.userName;
+				authInfo.password = DWTOWebAPIOperation.AuthInfo.password;
+				authInfo.cabinetId = this.urlInfo.CabinetID;
+				push.AuthInfo = authInfo;
+				push.PushOpen();
+			}
+			// チャネル: クライアント部(ウィンドウハンドル)@/tray@キャビネットID@フォルダID
+			string channel = hwndTray.ToString() + DWTOPushOperation.AT + DWTOPushOperation.TRAY + DWTOPushOperation.AT + this.urlInfo.CabinetID + DWTOPushOperation.AT + this.urlInfo.FolderID;
+			push.PushSubscribe(channel, new PushNotifyCallBack());
+			push.TrayHwndDic[channel] = hwndTray;
+			this.pushChannel = channel;
+		}
+
+		/// <summary>
+		/// 変更通知の購読を解除する(最後のチャネルならPushのセッションを閉じる)
+		/// </summary>
+		public void StopNotify()
+		{
+			if (this.pushChannel != null)
+			{
+				DWTOPushOperation push = DWTOPushOperation.GetInstance();
+				push.TrayHwndDic.Remove(this.pushChannel);
+				push.PushUnsubscribeClose(this.pushChannel);
+				this.pushChannel = null;
+			}
+		}
+
+		/// <summary>
+		/// 前回から更新が届いたか(読むと戻す)と最後のポーリングエラーコードを取得する
+		/// </summary>
+		/// <param name="pUpdated">更新が届いたか</param>
+		/// <param name="pErrorCode">最後のポーリングエラーコード(正常なら0)</param>
+		public void GetNotifyStatus(out bool pUpdated, out int pErrorCode)
+		{
+			DWTOPushOperation push = DWTOPushOperation.GetInstance();
+			pUpdated = false;
+			pErrorCode = 0;
+			if (this.pushChannel != null && push.HasUpdateDic.ContainsKey(this.pushChannel))
+			{
+				pUpdated = push.HasUpdateDic[this.pushChannel];
+				pErrorCode = push.PollingErrorCodeDic[this.pushChannel];
+				push.HasUpdateDic[this.pushChannel] = false;
+			}
+		}
+		#endregion
+
 		#region IDWTOExtTray2 ファイル操作
 		/// <summary>
 		/// トレイのフォルダのファイル一覧を取得する

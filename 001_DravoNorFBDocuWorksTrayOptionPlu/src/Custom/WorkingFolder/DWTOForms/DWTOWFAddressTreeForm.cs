@@ -33,6 +33,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
         private bool isGetFolderName;
         private bool isCreateFolder;
 
+        /// <summary>
+        /// The node last selected; Mono's TreeView forgets its selection once the dialog's window is gone.
+        /// </summary>
+        private TreeNode selectedNode;
+
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.TreeView addressTree;
@@ -187,6 +192,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
         /// <param name="e"><see cref="TreeViewEventArgs" /> クラスのインスタンスです。</param>
         private void addressTree_AfterSelect(object sender, TreeViewEventArgs e)
         {
+            this.selectedNode = e.Node;
             // Root and cabinet nodes allow neither choice. Drawers allow only a new folder. Any
             // other node allows both.
             if (e.Node.Name.Contains("<Cabinet>") == true
@@ -339,7 +345,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
         /// <value>DWTOUrlInfo のインスタンスです。</value>
         public DWTOUrlInfo UrlInfo
         {
-            get { return DWTOWFAddressTreeForm.GetUrlInfo(this.addressTree.SelectedNode); }
+            get { return DWTOWFAddressTreeForm.GetUrlInfo(this.selectedNode); }
         }
         #endregion
 
