@@ -15,8 +15,11 @@ runner=$(find "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')" 
 mkdir -p out
 rm -f out/tests.xml
 export MONO_IOMAP=all
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/DWTO.Tests/DWTO.Tests.dll -noshadow -parallel none -xml out/tests.xml
+# The tests get a registry of their own (Mono keeps HKCU under $HOME, HKLM under MONO_REGISTRY_PATH).
+reg=$(mktemp -d)
+HOME="$reg" MONO_REGISTRY_PATH="$reg/machine" timeout 2400 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/DWTO.Tests/DWTO.Tests.dll -noshadow -parallel none -appdomains denied -xml out/tests.xml
 rc=$?
+rm -rf "$reg"
 
 if [ -f out/tests.xml ]; then
 	passed=$(grep -o '<assembly [^>]*' out/tests.xml | grep -o ' passed="[0-9]*"' | grep -o '[0-9]*' | awk '{s+=$1} END {print s+0}')
