@@ -26,6 +26,9 @@ namespace DWTO.Tests.Tray
 
 		public void Dispose()
 		{
+			// The modules' finalizers sign out of the server: let them run while it still answers.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 			Host.Stop();
 		}
 	}
@@ -59,7 +62,8 @@ namespace DWTO.Tests.Tray
 
 		private readonly GServer server;
 		private readonly Host host = new Host();
-		private readonly DWTOModule module = new DWTOModule();
+		/// <summary>One module, as in the host: a finalized module signs out of every cabinet.</summary>
+		private static readonly DWTOModule module = new DWTOModule();
 		private readonly Dictionary<string, string> folders = new Dictionary<string, string>();
 
 		public GFileJobsTests(GServer server)
