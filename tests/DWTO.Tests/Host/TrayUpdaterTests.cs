@@ -25,18 +25,6 @@ namespace DWTO.Tests.Host
 		/// <summary>One module, as in the host: a finalized module signs out of every cabinet.</summary>
 		private static readonly DWTOModule module = new DWTOModule();
 
-		/// <summary>The host's persisted tray data.</summary>
-		private class PersistData : IDWTOPersistData
-		{
-			private readonly List<KeyValuePair<string, object>> items = new List<KeyValuePair<string, object>>();
-
-			public void AddData(string name, object data) { items.Add(new KeyValuePair<string, object>(name, data)); }
-			public void GetDataCount(out uint pCount) { pCount = (uint)items.Count; }
-			public void GetData(uint index, out string pName, out object pData) { pName = items[(int)index].Key; pData = items[(int)index].Value; }
-			public void DeleteData(uint index) { items.RemoveAt((int)index); }
-			public void SetData(uint index, object data) { items[(int)index] = new KeyValuePair<string, object>(items[(int)index].Key, data); }
-		}
-
 		/// <summary>The host's tray window: hands back its tray and counts the updates.</summary>
 		private class Listener : IDWTOTrayListener
 		{
