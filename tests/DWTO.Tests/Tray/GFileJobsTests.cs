@@ -235,10 +235,34 @@ namespace DWTO.Tests.Tray
 			DWTOEXT_FILEDATA data = new DWTOEXT_FILEDATA { name = "../../escaped.txt", id = "vk:0" };
 			DWTOFile file = new DWTOFile((DWTOTray)Tray("Drawer"), data);
 
-			var ex = Assert.Throws<COMException>(() => file.Open(IntPtr.Zero, null));
+			var ex = Assert.Throws<COMException>(() => ((IDWTOExtFile3)file).Open(IntPtr.Zero, null));
 
 			Assert.Equal(DWTOError.DWTO_E_INVALIDARG, ex.ErrorCode);
 			Assert.False(File.Exists(Path.Combine(host.Folder, "escaped.txt")));
+		}
+
+		[Fact]
+		public void OpenCheckedOut_WhenTheViewerCannotStart_ReleasesTheLock()
+		{
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(DWTOFile.OpenFileRegisterInfo.ASSIGN_APPKEYROOT))
+			{
+				key.SetValue(DWTOFile.OpenFileRegisterInfo.OPENFILEMODE_KEY, DWTOFile.OpenFileRegisterInfo.CHECKOUT_VALUE);
+			}
+			DWTOTray tray = (DWTOTray)Tray("Drawer");
+			IDWTOExtFile file = Add(tray, "viewer.xdw", "no viewer here", false);
+			string id = Data(file).id;
+
+			try
+			{
+				Assert.Throws<COMException>(() => ((IDWTOExtFile3)file).Open(IntPtr.Zero, null));
+			}
+			finally
+			{
+				DWTOModule.CloseMonitor();
+			}
+
+			Assert.Equal(new[] { "upload", "lock", "download", "unlock" }, server.Host.Store.GetEvents(id).Select(e => e.EventType));
+			Assert.Equal(0, new DWTOWebAPIOperation_FileIsLocked(tray.CustomTray.UrlInfo, id).RunWithCallback(null));
 		}
 
 		private IDWTOExtTray2 Tray(string drawer)
