@@ -155,10 +155,10 @@ namespace DWTO.Tests.Forms
 			Assert.Null(failure);
 			StoreObject drawerObject = server.Host.Store.Children("gil", "cabinet1", true, false).Single(o => o.Name == "Drawer");
 			StoreObject folder = server.Host.Store.Children("gil", drawerObject.Id, true, false).Single(o => o.Name == "Wizard");
-			object[] values = new object[4];
 			uint count;
 			data.GetDataCount(out count);
 			string[] names = new string[count];
+			object[] values = new object[count];
 			for (uint i = 0; i < count; i++)
 			{
 				data.GetData(i, out names[i], out values[i]);

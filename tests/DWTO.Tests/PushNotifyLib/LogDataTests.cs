@@ -5,7 +5,6 @@ using System.Linq;
 using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib;
 using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Common;
 using DWTOServer;
-using wfolderCommunicationModel;
 using Xunit;
 
 namespace DWTO.Tests.PushNotifyLib
@@ -19,18 +18,7 @@ namespace DWTO.Tests.PushNotifyLib
             ServerHost host = ServerHost.Start(0, data, new Dictionary<string, string> { { "ann", "pw" } });
             try
             {
-                CheckInfo info = new CheckInfo { baseUrl = host.BaseUrl, cabinetId = "cabinet1", userName = "ann", password = "pw" };
-                CommunicationOptions options = new CommunicationOptions { loginTimeOut = 10000, operationTimeOut = 10000 };
-                WFServer server = new WFServer();
-                server.Login(info, options);
-                ObjectNode[] drawers;
-                server.GetObjectList2(info, options, info.cabinetId, out drawers, true, false);
-                string folderId = drawers.First(d => d.name == "Drawer").uri;
-                string local = Path.Combine(data, "a.txt");
-                File.WriteAllText(local, "content");
-                string fileId, downloaded;
-                server.UploadFile(info, options, folderId, new FileProperty(), local, false, out fileId);
-                server.DownloadFile(info, options, fileId, Path.Combine(data, "b.txt"), false, out downloaded);
+                string folderId = new ServerClient(host.BaseUrl, "ann", "pw").UploadAndDownload(data);
 
                 WorkingFolderLogData logData = new WorkingFolderLogData();
                 logData.Initialize(host.BaseUrl, new PushCommunicationOptions(), new ProxyInfo());

@@ -64,7 +64,7 @@ namespace DWTO.Tests.Tray
 		private readonly Host host = new Host();
 		/// <summary>One module, as in the host: a finalized module signs out of every cabinet.</summary>
 		private static readonly DWTOModule module = new DWTOModule();
-		private readonly Dictionary<string, string> folders = new Dictionary<string, string>();
+		private readonly Dictionary<string, string> folders;
 
 		public GFileJobsTests(GServer server)
 		{
@@ -73,16 +73,7 @@ namespace DWTO.Tests.Tray
 			((IDWTOExtModuleCaps)module).SetUtil((uint)DWTO_UTILTYPE.DWTO_UTIL_TRAYOPTIONINFO, host);
 			DWTOWebAPIOperation.AuthInfo = new CheckInfo { baseUrl = server.Host.BaseUrl, userName = "gil", password = "pw", cabinetId = string.Empty };
 			DWTOWebAPIOperation.UserIsCredible = true;
-			CheckInfo info = new CheckInfo { baseUrl = server.Host.BaseUrl, cabinetId = "cabinet1", userName = "gil", password = "pw" };
-			CommunicationOptions options = new CommunicationOptions { loginTimeOut = 10000, operationTimeOut = 10000 };
-			WFServer client = new WFServer();
-			client.Login(info, options);
-			ObjectNode[] drawers;
-			client.GetObjectList2(info, options, "cabinet1", out drawers, true, false);
-			foreach (ObjectNode drawer in drawers)
-			{
-				folders[drawer.name] = drawer.uri;
-			}
+			folders = new ServerClient(server.Host.BaseUrl, "gil", "pw").Drawers;
 		}
 
 		[Fact]

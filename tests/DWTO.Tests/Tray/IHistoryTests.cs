@@ -27,18 +27,7 @@ namespace DWTO.Tests.Tray
 			IntPtr pData = Marshal.AllocHGlobal(10 * Marshal.SizeOf(typeof(DWTOEXT_OPERATION_HISTORY_DATA)));
 			try
 			{
-				CheckInfo info = new CheckInfo { baseUrl = host.BaseUrl, cabinetId = "cabinet1", userName = "ann", password = "pw" };
-				CommunicationOptions options = new CommunicationOptions { loginTimeOut = 10000, operationTimeOut = 10000 };
-				WFServer server = new WFServer();
-				server.Login(info, options);
-				ObjectNode[] drawers;
-				server.GetObjectList2(info, options, info.cabinetId, out drawers, true, false);
-				string folderId = drawers.First(d => d.name == "Drawer").uri;
-				string local = Path.Combine(data, "a.txt");
-				File.WriteAllText(local, "content");
-				string fileId, downloaded;
-				server.UploadFile(info, options, folderId, new FileProperty(), local, false, out fileId);
-				server.DownloadFile(info, options, fileId, Path.Combine(data, "b.txt"), false, out downloaded);
+				string folderId = new ServerClient(host.BaseUrl, "ann", "pw").UploadAndDownload(data);
 
 				Registry.LocalMachine.CreateSubKey(settingsKey).SetValue(DWTOPushOperation.PollingServer, host.BaseUrl);
 				DWTOWebAPIOperation.AuthInfo = new CheckInfo { baseUrl = host.BaseUrl, userName = "ann", password = "pw", cabinetId = string.Empty };
