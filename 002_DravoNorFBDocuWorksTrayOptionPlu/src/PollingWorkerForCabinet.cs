@@ -72,6 +72,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// </summary>
         private PollingSession pollingSession = new PollingSession();
 
+        /// <summary>
+        /// Guards the channel tables and targets, which the caller thread changes while the
+        /// polling thread reads them.
+        /// </summary>
+        private Object thisLock = new Object();
+
         #region Creator Methods
         /// <summary>
         /// Nothing is sent to the server here. Subscribe and CreatePollingThreadByCabinet do the
@@ -93,6 +99,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         //キャビネット毎にポーリング処理を実施
         public void CreatePollingThreadByCabinet()
         {
+            // The flag is cleared before Start, so a new thread never sees a true flag left over
+            // from an earlier stop.
+            stopPollingFlag = false;
             // A thread that has already ended cannot be restarted, so a fresh Thread is created in
             // that case.
             if (null == pollingThread || (!pollingThread.IsAlive))
@@ -100,9 +109,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 pollingThread = new Thread(new ThreadStart(WaitingPollingDataForSubcribe));
                 pollingThread.Start();
             }
-            // The flag is cleared after Start. A thread that has just started may therefore see a
-            // true flag left over from an earlier stop and leave the loop at once.
-            stopPollingFlag = false;
         }
 
         //キャビネット毎のポーリング処理を停止し処理を解除する
@@ -154,6 +160,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         //内部データからポーリング対象及びポーリング情報を削除する
         private void DeleteChannel(string channel)
         {
+            string folderId = channel.Split('@')[3].Replace("vk:", string.Empty);
+            // The channel is also dropped from the session list, so a later subscribe of it is
+            // sent to the server again.
+            pollingSession.ChannelList.Remove(new PollingChannel(channel, true));
             dicPushNotifyEvent.Remove(channel);
             dicPushNotifyInterval.Remove(channel);
             // The targets are copied first because removing items from lstSubscriberTarget while
@@ -165,9 +175,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             }
             foreach (PollingTarget target in listSubscriberTarget)
             {
-                // This is a substring match. Folder id "12" also matches a channel for folder
-                // "123", and every matching target is removed.
-                if (channel.Contains(target.FolderId))
+                // Only the targets of the channel's own folder are removed.
+                if (target.FolderId == folderId)
                 {
                     lstSubscriberTarget.Remove(target);
                 }
@@ -261,17 +270,23 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // subscribe therefore leaves no local state behind.
                 SubscribeResultAnalysis(statusCode, message);
                 //Add channel
-                AddChannel(channel, pollingInterval, callback);
+                lock (thisLock)
+                {
+                    AddChannel(channel, pollingInterval, callback);
+                }
             }
             else
             {
                 // Repeat subscribe. The event is added only if it is missing, and the interval is
                 // never set, so GetMinPollingInverval leaves this channel out.
                 PushNotifyEvent pushNotifyEvent = new PushNotifyEvent((callback as IPushNotify).PushNotify);
-                if (!dicPushNotifyEvent.ContainsKey(channel))
+                lock (thisLock)
                 {
-                    Logger.Error(Logger.CreateLogMessage(channel + ",There is no PushNotifyEvent object in current channel", string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    dicPushNotifyEvent.Add(channel, pushNotifyEvent);
+                    if (!dicPushNotifyEvent.ContainsKey(channel))
+                    {
+                        Logger.Error(Logger.CreateLogMessage(channel + ",There is no PushNotifyEvent object in current channel", string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                        dicPushNotifyEvent.Add(channel, pushNotifyEvent);
+                    }
                 }
             }
         }
@@ -300,10 +315,13 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // is dropped locally. The server subscription stays in place for the other one.
                 if (UnsubscribeSameChannel(channel))
                 {
-                    dicPushNotifyEvent.Remove(channel);
-                    if (dicPushNotifyInterval.ContainsKey(channel))
+                    lock (thisLock)
                     {
-                        dicPushNotifyInterval.Remove(channel);
+                        dicPushNotifyEvent.Remove(channel);
+                        if (dicPushNotifyInterval.ContainsKey(channel))
+                        {
+                            dicPushNotifyInterval.Remove(channel);
+                        }
                     }
                 }
                 else
@@ -324,7 +342,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     {
                         Logger.Debug(Logger.CreateDebugMessage(channelType, Constant.LogCode_Debug[9], "End", "StatusCode:" + message), pushNotifyLogInfo.logPath);
                     }
-                    UnsubscribeResultAnalysis(message, statusCode, channel);
+                    lock (thisLock)
+                    {
+                        UnsubscribeResultAnalysis(message, statusCode, channel);
+                    }
                 }
             }
         }
@@ -651,38 +672,41 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 message = notifyData.DoGet(pollingAddress, cookieContainer, out statusCode, pushNotifyProxyInfo, pushNotifyLogInfo);
                 // Each listener is told ERROR once per failing poll, not once per outage.
                 // errorChannel only remembers which channels must later be told about recovery.
-                if (string.Compare(statusCode, "NotFound") == 0)
+                lock (thisLock)
                 {
-                    foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
+                    if (string.Compare(statusCode, "NotFound") == 0)
                     {
-                        PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
-                        data.channel = kvp.Key.ToString();
-                        data.statusCode = StatusCode.ERROR;
-                        if (!errorChannel.Contains(data.channel))
+                        foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                         {
-                            errorChannel.Add(data.channel, false);
-                        }
-                        data.data = Constant.CLIENTERROR_HRESULT_INFOS[16].ToString();
-                        // Listener callbacks run on the polling thread. A callback that throws
-                        // ends the loop, because no exception is caught here.
-                        dicPushNotifyEvent[data.channel].Invoke(ref data);
-                    }
-                }
-                else if (string.Compare(statusCode, "OK") == 0)
-                {
-                    foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
-                    {
-                        string key = kvp.Key.ToString();
-                        if (errorChannel.Contains(key))
-                        {
-                            errorChannel.Remove(key);
                             PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
-                            data.channel = key;
-                            data.statusCode = StatusCode.SUCCESS;
-                            data.data = "0";
+                            data.channel = kvp.Key.ToString();
+                            data.statusCode = StatusCode.ERROR;
+                            if (!errorChannel.Contains(data.channel))
+                            {
+                                errorChannel.Add(data.channel, false);
+                            }
+                            data.data = Constant.CLIENTERROR_HRESULT_INFOS[16].ToString();
+                            // Listener callbacks run on the polling thread. A callback that throws
+                            // ends the loop, because no exception is caught here.
                             dicPushNotifyEvent[data.channel].Invoke(ref data);
                         }
+                    }
+                    else if (string.Compare(statusCode, "OK") == 0)
+                    {
+                        foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
+                        {
+                            string key = kvp.Key.ToString();
+                            if (errorChannel.Contains(key))
+                            {
+                                errorChannel.Remove(key);
+                                PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
+                                data.channel = key;
+                                data.statusCode = StatusCode.SUCCESS;
+                                data.data = "0";
+                                dicPushNotifyEvent[data.channel].Invoke(ref data);
+                            }
 
+                        }
                     }
                 }
                 if (Logger.IsDebugMode())
@@ -701,7 +725,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             string debugLogMessage = "get result from server :" + message;
                             Logger.Debug(Logger.CreateDebugMessage(string.Empty, Constant.LogCode_Debug[6], "Begin", debugLogMessage), pushNotifyLogInfo.logPath);
                         }
-                        ParsePollingDataForGet(message);
+                        lock (thisLock)
+                        {
+                            ParsePollingDataForGet(message);
+                        }
                         if (Logger.IsDebugMode())
                         {
                             Logger.Debug(Logger.CreateDebugMessage(string.Empty, Constant.LogCode_Debug[6], "End", string.Empty), pushNotifyLogInfo.logPath);
@@ -719,7 +746,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             string debugLogMessage = "get result from server :" + message;
                             Logger.Debug(Logger.CreateDebugMessage(cabinetId, Constant.LogCode_Debug[6], "Begin", debugLogMessage), pushNotifyLogInfo.logPath);
                         }
-                        string pollingErrorCode = ParsePollingDataForGet(message);
+                        string pollingErrorCode;
+                        lock (thisLock)
+                        {
+                            pollingErrorCode = ParsePollingDataForGet(message);
+                        }
                         if (Logger.IsDebugMode())
                         {
                             Logger.Debug(Logger.CreateDebugMessage(cabinetId, Constant.LogCode_Debug[6], "End", "StatusCode:" + pollingErrorCode), pushNotifyLogInfo.logPath);
@@ -774,7 +805,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     }
                 }
                 //get the smallest polling interval in all channels
-                pollingInterval = GetMinPollingInverval();
+                lock (thisLock)
+                {
+                    pollingInterval = GetMinPollingInverval();
+                }
                 // Floor of one minute. Example: intervals of 30000 and 90000 give a minimum of
                 // 30000, which is raised to 60000.
                 if (pollingInterval < 60000)
@@ -791,13 +825,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// <param name="errorCode"></param>
         private void PushErrorInfo(int errorCode)
         {
-            foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
+            lock (thisLock)
             {
-                PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
-                data.channel = kvp.Key.ToString();
-                data.statusCode = StatusCode.ERROR;
-                data.data = errorCode.ToString();
-                dicPushNotifyEvent[data.channel].Invoke(ref data);
+                foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
+                {
+                    PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
+                    data.channel = kvp.Key.ToString();
+                    data.statusCode = StatusCode.ERROR;
+                    data.data = errorCode.ToString();
+                    dicPushNotifyEvent[data.channel].Invoke(ref data);
+                }
             }
         }
 
@@ -943,10 +980,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                                     {
                                         string key = kvp.Key.ToString();
                                         string _channel = channel.Replace("vk:", "");
-                                        // Matches keys that contain the folder with or without the
-                                        // "vk:" prefix. A folder id that is a prefix of another,
-                                        // such as "1" and "12", also matches the longer one.
-                                        if (key.IndexOf(channel) > -1 || key.IndexOf(_channel) > -1)
+                                        // Matches keys that end with the folder, with or without
+                                        // the "vk:" prefix, so folder "1" does not match "12".
+                                        if (key.EndsWith(channel) || key.EndsWith(_channel))
                                         {
                                             PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
                                             data.channel = key;

@@ -867,12 +867,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             // チャネル削除後に削除対象のキャビネット配下に登録中のチャネルがなければキャビネットからログアウト
                             if (tmpPollingWorkerForCabinet.IsNullCurrentCabinet() == true)
                             {
+                                // The worker is stopped before the logout, which takes it from
+                                // the table even when the server rejects the logout.
+                                tmpPollingWorkerForCabinet.DestroyPollingThreadByCabinet();
                                 // ポーリングユーザログアウト
                                 this.LogOutCurrentCabinet(cabinetId);
-                                // The worker was already taken from the table by
-                                // LogOutCurrentCabinet. This call uses the reference held here. It
-                                // is skipped if the logout throws.
-                                tmpPollingWorkerForCabinet.DestroyPollingThreadByCabinet();
                             }
                         }
                     }
@@ -1182,9 +1181,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 else
                 {
                     //ポーリング処理を停止する。
-                    pollingFlag = false;
-
                     this.LogOutCabinet();
+
+                    // Cleared only after every cabinet logged out, so a failed Close leaves the
+                    // client in polling mode and it can be called again.
+                    pollingFlag = false;
                 }
 
                 // These are reached only if every stop step succeeded. After that, Open is allowed

@@ -276,8 +276,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         cancelFlg = "Cancel";
                     }
                     // On a cancel the body is not read, and the method returns an empty string
-                    // even though the request succeeded.
-                    if (string.IsNullOrEmpty(cancelFlg))
+                    // even though the request succeeded. Without a response (another exception ended
+                    // the request) there is no body, and that exception goes on to the caller.
+                    if (string.IsNullOrEmpty(cancelFlg) && response != null)
                     {
                         try
                         {
@@ -442,6 +443,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         {
                             //If jsonKey is ending flag, not working
                             string jsonKey = new String(Common.Constant.ELEMENTENDFLAG);
+                            if (i < 0)
+                            {
+                                // The stream ended: the buffered text is kept as it came.
+                                force = false;
+                                break;
+                            }
                             waitRead.Append((char)i);
                             if (jsonKey.IndexOf((char)i) < 0)
                             {

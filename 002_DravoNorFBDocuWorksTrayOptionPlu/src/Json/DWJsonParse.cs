@@ -61,13 +61,13 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Js
                     // set eventType
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.eventTypeColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.eventTypeColumn] = jsonItemsElement[jsonItemsDataTable.eventTypeColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.eventTypeColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.eventTypeColumn.ToString()]);
                     }
 
                     // set operatedDate
                     DateTime operatedDate;
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.operatedDateColumn.ToString()) &&
-                        DateTime.TryParse(jsonItemsElement[jsonItemsDataTable.operatedDateColumn.ToString()].ToString(), out operatedDate))
+                        DateTime.TryParse(Convert.ToString(jsonItemsElement[jsonItemsDataTable.operatedDateColumn.ToString()]), out operatedDate))
                     {                        
                         jsonItemsDataRow[jsonItemsDataTable.operatedDateColumn] = operatedDate;
                     }
@@ -75,55 +75,55 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Js
                     // set operatorName
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.operatorNameColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.operatorNameColumn] = jsonItemsElement[jsonItemsDataTable.operatorNameColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.operatorNameColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.operatorNameColumn.ToString()]);
                     }
 
                     // set operatorEmailAddress
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.operatorEmailAddressColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.operatorEmailAddressColumn] = jsonItemsElement[jsonItemsDataTable.operatorEmailAddressColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.operatorEmailAddressColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.operatorEmailAddressColumn.ToString()]);
                     }
 
                     // set clientType
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.clientTypeColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.clientTypeColumn] = jsonItemsElement[jsonItemsDataTable.clientTypeColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.clientTypeColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.clientTypeColumn.ToString()]);
                     }
 
                     // set clientAddress
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.clientAddressColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.clientAddressColumn] = jsonItemsElement[jsonItemsDataTable.clientAddressColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.clientAddressColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.clientAddressColumn.ToString()]);
                     }
 
                     // set targetObjectName
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.targetObjectNameColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.targetObjectNameColumn] = jsonItemsElement[jsonItemsDataTable.targetObjectNameColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.targetObjectNameColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.targetObjectNameColumn.ToString()]);
                     }
 
                     // set parentObjectId
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.parentObjectIdColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.parentObjectIdColumn] = jsonItemsElement[jsonItemsDataTable.parentObjectIdColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.parentObjectIdColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.parentObjectIdColumn.ToString()]);
                     }
 
                     // set parentObjectName
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.parentObjectNameColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.parentObjectNameColumn] = jsonItemsElement[jsonItemsDataTable.parentObjectNameColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.parentObjectNameColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.parentObjectNameColumn.ToString()]);
                     }
 
                     // set childObjectId
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.childObjectIdColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.childObjectIdColumn] = jsonItemsElement[jsonItemsDataTable.childObjectIdColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.childObjectIdColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.childObjectIdColumn.ToString()]);
                     }
 
                     // set childObjectName
                     if (jsonItemsElement.ContainsKey(jsonItemsDataTable.childObjectNameColumn.ToString()))
                     {
-                        jsonItemsDataRow[jsonItemsDataTable.childObjectNameColumn] = jsonItemsElement[jsonItemsDataTable.childObjectNameColumn.ToString()].ToString();
+                        jsonItemsDataRow[jsonItemsDataTable.childObjectNameColumn] = Convert.ToString(jsonItemsElement[jsonItemsDataTable.childObjectNameColumn.ToString()]);
                     }
 
                     if (jsonItemsDataRow == null)

@@ -323,8 +323,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Po
             // check if SSL communication
             if (pollingAddress.StartsWith("https", System.StringComparison.OrdinalIgnoreCase))
             {
-                // flag of not to validate client certificate
-                // because server use self-signed certificate
+                // the server certificate is accepted only when it validates
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CheckValidationResult);
 
                 webRequest = (HttpWebRequest)HttpWebRequest.Create(pollingAddress);
@@ -384,9 +383,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Po
                     }
                 }
 
-                Stream statement = webRequest.GetRequestStream();
-                statement.Write(bytes, 0, bytes.Length);
-                statement.Close();
+                using (Stream statement = webRequest.GetRequestStream())
+                {
+                    statement.Write(bytes, 0, bytes.Length);
+                }
                 webResponse = (HttpWebResponse)webRequest.GetResponse();
 
                 // In KB995766, HTTP status code for successful access is changed from 200 to 207.
@@ -407,6 +407,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Po
                 {
                     statusCode = webResponse.StatusCode.ToString();
                 }
+            }
+            catch (IOException)
+            {
+                // the connection was lost while the request was written: the server was not reached.
+                exceptionFlag = true;
+                statusCode = "NotFound";
             }
 
             string responseFromServer = string.Empty;
@@ -455,16 +461,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Po
         }
 
         /// <summary>
-        /// dummy verification of SSL.
+        /// verification of SSL.
         /// </summary>
         /// <param name="sender">object.</param>
         /// <param name="certificate">X509Certificate.</param>
         /// <param name="chain">X509chain.</param>
         /// <param name="errors">SSP Policy error.</param>
-        /// <returns>True.</returns>
+        /// <returns>True when there are no name, chain or availability errors.</returns>
         private static bool CheckValidationResult(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
         {
-            return true;   // allways accept self issued certificate
+            return errors == SslPolicyErrors.None;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
@@ -39,6 +40,17 @@ namespace DWTO.Tests.PushNotifyLib
             {
                 host.Stop();
             }
+        }
+
+        [Fact]
+        public void GetLogDataFromWFS_AddressWithoutScheme_FailsWithTheAddressError()
+        {
+            WorkingFolderLogData logData = new WorkingFolderLogData();
+            logData.Initialize("127.0.0.1:8080", new PushCommunicationOptions(), new ProxyInfo());
+            PushCheckInfo checkInfo = new PushCheckInfo { cabinetId = "cabinet1", userName = "ann", password = "pw" };
+            bool limited;
+
+            Assert.Throws<UriFormatException>(() => logData.GetLogDataFromWFS(checkInfo, new PushCommunicationOptions(), "vk:2", Constant.CHILDDOCUMENT, string.Empty, string.Empty, "10", out limited));
         }
     }
 }
