@@ -105,7 +105,7 @@ namespace wfolderCommunicationModel
 	}
 
 	/// <summary>
-	/// Progress of an upload or download: the implementer sets isContinue to true to stop the transfer.
+	/// Progress of an upload or download: the implementer sets isContinue to false to stop the transfer.
 	/// </summary>
 	public interface IProgressEvent
 	{

@@ -385,12 +385,12 @@ namespace wfolderCommunicationModel
 			{
 				to.Write(buffer, 0, count);
 				total += count;
-				bool stop = false;
+				bool isContinue = true;
 				if (progress != null)
 				{
-					progress.TransferFile((uint)total, ref stop);
+					progress.TransferFile((uint)total, ref isContinue);
 				}
-				if (stop)
+				if (!isContinue)
 				{
 					request.Abort();
 					throw new COMException("The transfer was canceled.", E_CANCELED);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DravoNor.FB.DocuWorks.TrayOption.Plugin.Common;
 using DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder;
@@ -12,7 +13,7 @@ using Xunit;
 
 namespace DWTO.Tests.Forms
 {
-	/// <summary>Jobs 4 and 5 under Xvfb: the create wizard and the settings dialog, driven from the test.</summary>
+	/// <summary>Jobs 4 and 5 under Xvfb: the create wizard and the settings dialog, driven from the test; and the cancel dialog of a running operation.</summary>
 	public class DialogJobsTests : IClassFixture<GServer>, IDWTOFileOperation
 	{
 		private readonly GServer server;
@@ -96,6 +97,25 @@ namespace DWTO.Tests.Forms
 			{
 				Assert.Equal(DWTOFile.OpenFileRegisterInfo.READONLY_VALUE, key.GetValue(DWTOFile.OpenFileRegisterInfo.OPENFILEMODE_KEY));
 			}
+		}
+
+		[Fact]
+		public void CancelDialog_CloseAfterTheDialogEnded_Returns()
+		{
+			var controller = new DWTOCancelFormController();
+			controller.ShowCancelForm();
+			Form dialog = WaitForForm(f => f.Name == "DWTOWFCancelForm");
+			controller.CloseCancelForm();
+			for (int i = 0; i < 200 && !dialog.IsDisposed; i++)
+			{
+				Thread.Sleep(100);
+			}
+
+			Task again = Task.Run(() => controller.CloseCancelForm());
+
+			Assert.True(again.Wait(TimeSpan.FromSeconds(10)));
+			Assert.False(controller.IsCancel);
+			controller.Dispose();
 		}
 
 		[Fact]

@@ -25,14 +25,15 @@ namespace DWTO.Tests.Host
 		/// <summary>One module, as in the host: a finalized module signs out of every cabinet.</summary>
 		private static readonly DWTOModule module = new DWTOModule();
 
-		/// <summary>The host's tray window: hands back its tray and counts the updates.</summary>
+		/// <summary>The host's tray window: hands back its tray and counts the updater's passes and the updates.</summary>
 		private class Listener : IDWTOTrayListener
 		{
 			public IntPtr Tray;
+			public int Passes;
 			public int Updates;
 
 			public void NotifyUpdate() { Interlocked.Increment(ref Updates); }
-			public void GetTray(out IntPtr ppTray) { Marshal.AddRef(Tray); ppTray = Tray; }
+			public void GetTray(out IntPtr ppTray) { Interlocked.Increment(ref Passes); Marshal.AddRef(Tray); ppTray = Tray; }
 		}
 
 		public TrayUpdaterTests()
@@ -67,11 +68,18 @@ namespace DWTO.Tests.Host
 			return tray;
 		}
 
-		private void AddFile(string name)
+		private StoreObject AddFile(string name)
 		{
 			string temp = host.Store.TempPath();
 			File.WriteAllText(temp, name);
-			host.Store.Upload("alice", folder.Id, name, null, 0, temp, 1, new Store.Client());
+			return host.Store.Upload("alice", folder.Id, name, null, 0, temp, 1, new Store.Client());
+		}
+
+		/// <summary>A new updater thread makes its first pass at once.</summary>
+		private static void RestartUpdate(IDWTOExtTrayUpdater updater)
+		{
+			updater.StopUpdate();
+			updater.StartUpdate();
 		}
 
 		private static bool WaitFor(Func<bool> condition)
@@ -102,7 +110,7 @@ namespace DWTO.Tests.Host
 		}
 
 		[Fact]
-		public void Updater_NotifiesOnceWhenAFileIsAdded_AndNotAgainWithoutAChange()
+		public void Updater_NotifiesOnceWhenAFileIsAdded_NotAgainWithoutAChange_AndWhenTheFolderIsEmptied()
 		{
 			GC.Collect();
 			GC.WaitForPendingFinalizers();   // modules other tests left sign out of every cabinet when finalized
@@ -118,11 +126,20 @@ namespace DWTO.Tests.Host
 			{
 				Thread.Sleep(1000);
 				Assert.Equal(0, listener.Updates);   // an empty folder is no change
+				Assert.Equal(1, listener.Passes);    // one pass, then the updater waits its interval
 
-				AddFile("a.txt");
+				StoreObject added = AddFile("a.txt");
+				RestartUpdate(updater);
 				Assert.True(WaitFor(() => listener.Updates > 0));
-				Thread.Sleep(1500);
+				RestartUpdate(updater);
+				Assert.True(WaitFor(() => listener.Passes == 3));
+				Thread.Sleep(1000);
 				Assert.Equal(1, listener.Updates);
+
+				host.Store.Delete("alice", added.Id);
+				RestartUpdate(updater);
+				Assert.True(WaitFor(() => listener.Updates > 1));
+				Assert.Equal(2, listener.Updates);
 			}
 			finally
 			{

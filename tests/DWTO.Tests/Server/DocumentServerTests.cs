@@ -37,7 +37,7 @@ namespace DWTO.Tests.Server
         public void TransferFile(uint transferredSize, ref bool isContinue)
         {
             transferred = transferredSize;
-            isContinue = false;
+            isContinue = true;
         }
 
         /// <summary>

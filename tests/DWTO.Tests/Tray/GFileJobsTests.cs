@@ -256,6 +256,22 @@ namespace DWTO.Tests.Tray
 			Assert.Equal(0, new DWTOWebAPIOperation_FileIsLocked(tray.CustomTray.UrlInfo, id).RunWithCallback(null));
 		}
 
+		[Fact]
+		public void OpenReadOnly_WhenTheViewerCannotStart_KeepsACheckOutOfAnotherSession()
+		{
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(DWTOFile.OpenFileRegisterInfo.ASSIGN_APPKEYROOT))
+			{
+				key.SetValue(DWTOFile.OpenFileRegisterInfo.OPENFILEMODE_KEY, DWTOFile.OpenFileRegisterInfo.READONLY_VALUE);
+			}
+			IDWTOExtFile file = Add(Tray("Drawer"), "elsewhere.txt", "checked out elsewhere", false);
+			string id = Data(file).id;
+			server.Host.Store.Lock("gil", id, new Store.Client { Address = "127.0.0.1", Type = "other" });
+
+			Assert.Throws<COMException>(() => ((IDWTOExtFile3)file).Open(IntPtr.Zero, null));
+
+			Assert.Equal(new[] { "upload", "lock", "download" }, server.Host.Store.GetEvents(id).Select(e => e.EventType));
+		}
+
 		private IDWTOExtTray2 Tray(string drawer)
 		{
 			Host data = new Host();

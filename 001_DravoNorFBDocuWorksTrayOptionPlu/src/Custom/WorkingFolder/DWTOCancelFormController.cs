@@ -99,13 +99,17 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
                 // ShowDialog has not started its message loop until Modal turns true, so closing
                 // earlier could be lost and leave the dialog open. This wait runs while holding
-                // the lock.
-                while (!this.form.Modal)
+                // the lock, and ends when the dialog's thread has ended (the dialog was closed or
+                // could not be shown).
+                while (!this.form.Modal && this.thread.IsAlive)
                 {
                     // Wait until the form is changed from non modal to modal.
                     Thread.Sleep(CancelFormChange2ModelMonitorTime);
                 }
-                this.form.CallFormClose();
+                if (this.form.Modal)
+                {
+                    this.form.CallFormClose();
+                }
             }
         }
         #endregion

@@ -216,7 +216,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				nResult = this.OpenLocalFile(strLocalPath, out pid);
 				if (nResult != 0)
 				{
-					this.UnLockFile(fileID);
+					// Only a lock that this call took is released.
+					if (bLockState)
+					{
+						this.UnLockFile(fileID);
+					}
 					return;
 				}
 				// For a read-only open, nResult is still 0 from OpenLocalFile, so the check below
@@ -363,6 +367,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
 			//アンマネージド領域の構造体を領域に書き込む
 			Marshal.Copy(bufferWithoutStructurePointDataWrite, ufferByteDataWrite, 0, ufferByteDataWrite.Length);
+			Marshal.FreeHGlobal(bufferWithoutStructurePointDataWrite);
 
 			//Monitorへpipeを経由して情報を書きこむ
 			if (NativeMethods.WriteFile(DWTOTray.PipeServer, ufferByteDataWrite, (uint)Marshal.SizeOf(pd), out nBytesWritten, System.IntPtr.Zero) == false)
@@ -430,12 +435,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			pid = 0;
 			try
 			{
-				Process p = Process.Start(info);
-				// Process.Start returns null when an existing process takes the file, leaving pid
-				// at 0.
-				if (p != null)
+				using (Process p = Process.Start(info))
 				{
-					pid = p.Id;
+					// Process.Start returns null when an existing process takes the file, leaving pid
+					// at 0.
+					if (p != null)
+					{
+						pid = p.Id;
+					}
 				}
 			}
 			catch (Exception ex)
@@ -701,8 +708,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 										fileData.id,
 										ConvertFileTimeToString(fileData.tmLastWrite));
 			// The key includes the last-write time, so a changed file gets a new name and is
-			// fetched again. The old entry stays in the list.
-			if (!this.filesCache.Contains(fileName))
+			// fetched again. The old entry stays in the list. A name without its cache file (the
+			// last fetch failed) is fetched again.
+			if (!this.filesCache.Contains(fileName) || !File.Exists(GetFilePath(cabinetID, fileData)))
 			{
 				// キャッシュが存在しない時は、WebAPIを使用してサーバ上のサムネイル画像を取得
 				this.filesCache.Add(fileName);
@@ -732,7 +740,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			{
 				// GDI+ raises OutOfMemoryException for invalid image data. Other IO errors are not
 				// caught here.
-				return ((Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(GetFilePath(cabinetID, fileData))))).GetHbitmap();
+				using (Bitmap cacheImage = (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(GetFilePath(cabinetID, fileData)))))
+				{
+					return cacheImage.GetHbitmap();
+				}
 			}
 			catch (OutOfMemoryException)
 			{
@@ -774,7 +785,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
 				// Any failure while saving is ignored. The thumbnail then comes back as
 				// IntPtr.Zero from GetThumbImageHandle.
-				DrawThumbImage(handle, cx, cy).Save(GetFilePath(cabinetID, fileData));
+				using (Image thumbImage = DrawThumbImage(handle, cx, cy))
+				{
+					thumbImage.Save(GetFilePath(cabinetID, fileData));
+				}
 			}
 			catch
 			{
@@ -797,19 +811,19 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <returns>サムネイル画像</returns>
 		private static Image DrawThumbImage(IntPtr handle, int cx, int cy)
 		{
-			var originImage = Image.FromHbitmap(handle);
-
 			var cacheImage = new Bitmap(cx, cy);
-			var graphics = Graphics.FromImage(cacheImage);
+			using (var originImage = Image.FromHbitmap(handle))
+			using (var graphics = Graphics.FromImage(cacheImage))
+			{
+				// 描画エリアを白で埋める
+				graphics.Clear(Color.White);
 
-			// 描画エリアを白で埋める
-			graphics.Clear(Color.White);
+				// 補間方法を高品質で補完するように設定
+				graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
-			// 補間方法を高品質で補完するように設定
-			graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-
-			// 描画
-			graphics.DrawImage(originImage, GetDrawingRect(originImage, cx, cy), new Rectangle(0, 0, originImage.Width, originImage.Height), GraphicsUnit.Pixel);
+				// 描画
+				graphics.DrawImage(originImage, GetDrawingRect(originImage, cx, cy), new Rectangle(0, 0, originImage.Width, originImage.Height), GraphicsUnit.Pixel);
+			}
 
 			return cacheImage;
 		}

@@ -400,10 +400,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
 				//Monitorの起動
 				ProcessStartInfo ps = new ProcessStartInfo() { WindowStyle = ProcessWindowStyle.Normal, FileName = path, Arguments = string.Format("\"{0}\"", strName) };
-				Process.Start(ps);
+				using (Process.Start(ps))
+				{
+				}
 
 				// Monitor起動待ち（最大5秒）
-				if (NativeMethods.WaitForSingleObject(readyHandle, 5000) != 0)
+				uint waitResult = NativeMethods.WaitForSingleObject(readyHandle, 5000);
+				NativeMethods.CloseHandle(readyHandle);
+				if (waitResult != 0)
 				{
 					return unchecked((int)0x800705B4); // タイムアウト
 				}
@@ -449,6 +453,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
 				//アンマネージド領域の構造体を領域に書き込む
 				Marshal.Copy(ptr, data, 0, data.Length);
+				Marshal.FreeHGlobal(ptr);
 
 				if (NativeMethods.WriteFile(DWTOTray.PipeServer, data, (uint)Marshal.SizeOf(pd), out nBytesWritten, System.IntPtr.Zero) == false)
 				{
@@ -561,9 +566,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				// This closes all push subscriptions when the module is collected.
 				DWTOPushOperation.GetInstance().PushAllUnsubscribeClose();
 			}
-			catch (COMException ex)
+			catch (COMException)
 			{
-				DWTOTray.ThrowExceptionForHResult(ex.ErrorCode);
+				// Not raised: an exception on the finalizer thread would end the host process.
 			}
 			catch
 			{

@@ -192,11 +192,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                         // set for this instance even if the registry value later drops to zero.
                         this.moduleCaps |= DWTOEXT_PLUGIN_CAPS.DWTOEXT_CAPS_INTERVALMODULE;
                     }
-
-                    rKey.Close();
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    if (rKey != null)
+                    {
+                        rKey.Close();
+                    }
                 }
 
                 return this.moduleCaps;
@@ -374,7 +379,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             info.interval = nInterval;
             // A null list marks the first check, so the first successful check always notifies.
             info.fileInfoList = null;
-            this.trayUpdateInfoList.Add(info);
+            lock (this.trayUpdateInfoList)
+            {
+                this.trayUpdateInfoList.Add(info);
+            }
         }
 
         /// <summary>
@@ -384,13 +392,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         public void UnregisterListener(object pListener)
         {
             // The loop stops right after the removal, because changing the list while enumerating
-            // it would make the next MoveNext throw.
-            foreach (TrayUpdateInfo info in this.trayUpdateInfoList)
+            // it would make the next MoveNext throw. The lock keeps the update thread's pass out.
+            lock (this.trayUpdateInfoList)
             {
-                if (info.listener.Equals(pListener))
+                foreach (TrayUpdateInfo info in this.trayUpdateInfoList)
                 {
-                    this.trayUpdateInfoList.Remove(info);
-                    break;
+                    if (info.listener.Equals(pListener))
+                    {
+                        this.trayUpdateInfoList.Remove(info);
+                        break;
+                    }
                 }
             }
         }
@@ -440,15 +451,18 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             while (true)
             {
                 // Each entry is written back because the struct is a copy, and the updated file
-                // list must persist for the next pass.
-                for (int i = 0; i < this.trayUpdateInfoList.Count; i++)
+                // list must persist for the next pass. The lock keeps listeners from being added
+                // or removed during the pass.
+                lock (this.trayUpdateInfoList)
                 {
-                    this.trayUpdateInfoList[i] = CheckUpdate(this.trayUpdateInfoList[i]);
+                    for (int i = 0; i < this.trayUpdateInfoList.Count; i++)
+                    {
+                        this.trayUpdateInfoList[i] = CheckUpdate(this.trayUpdateInfoList[i]);
+                    }
                 }
 
-                // The field is zero unless Interval or GetCaps has already run, in which case the
-                // loop does not pause between passes.
-                Thread.Sleep((int)this.interval * 1000);
+                // The property reads the interval (or its default) when GetCaps has not yet run.
+                Thread.Sleep((int)this.Interval * 1000);
             }
         }
 
@@ -467,6 +481,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // The listener hands back a raw IUnknown pointer, which must wrap a DWTOTray or
                 // the cast throws and the catch skips this pass.
                 DWTOTray trayObject = (DWTOTray)Marshal.GetObjectForIUnknown(pIUnknown);
+                Marshal.Release(pIUnknown);
 
                 DWTOUrlInfo urlInfo = trayObject.CustomTray.UrlInfo;
 
@@ -478,9 +493,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 bool getUrl = true;
                 DWTOWebAPIOperation.WebapiServer.GetObjectList2(authInfo, DWTOWebAPIOperation.WebapiOptions, urlInfo.FolderID, out objectNode, getCascade, getUrl);
 
-                // An empty or null result keeps the previous list and sends no notification, so
-                // emptying a folder is not reported here.
-                if (null == objectNode || objectNode.Length == 0)
+                // A null result, or an empty folder before any file was seen, keeps the previous
+                // list and sends no notification; emptying a folder is reported below.
+                if (null == objectNode || (objectNode.Length == 0 && null == updateInfo.fileInfoList))
                 {
                     return updateInfo;
                 }

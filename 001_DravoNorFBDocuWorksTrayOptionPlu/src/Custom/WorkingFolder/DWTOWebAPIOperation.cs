@@ -791,9 +791,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         #endregion
         public void TransferFile(uint transferredSize, ref bool isContinue)
         {
-            // The value handed back is the stop request itself. It stays false until CancelSoap
-            // sets isStop for a pull or push, and it is true from then on.
-            isContinue = isStop;
+            // The transfer goes on until CancelSoap sets isStop for a pull or push.
+            isContinue = !isStop;
         }
 
         #region 事件 - 资源释放
@@ -900,7 +899,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     this.IsTimeOut = true;
                     CancelSoap();
                     // Watching stops here even if the worker is still running. RunWithCallback
-                    // then returns result as it stands at this moment.
+                    // then returns the timeout, as the worker reports it when it ends.
+                    lock (resultLock)
+                    {
+                        result = unchecked((int)0x800705B4);
+                    }
                     return;
                 }
 

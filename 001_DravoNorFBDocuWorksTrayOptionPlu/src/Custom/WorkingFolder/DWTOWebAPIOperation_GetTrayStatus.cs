@@ -161,11 +161,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                                 int len = obj.name.Length - splitIndex;
                                 string extension = obj.name.Substring(splitIndex, len);
 
-                                // This is a substring test against the comma list, so an extension
-                                // such as "pe" matches inside "jpeg".
-                                canCreateTmbnail = this.ExtensionForThumbnailDoc.ToLower(
-                                    CultureInfo.CurrentCulture).Contains(
-                                    extension.ToLower(CultureInfo.CurrentCulture));
+                                // The extension must be one whole entry of the comma list.
+                                canCreateTmbnail = Array.IndexOf(this.ExtensionForThumbnailDoc.ToLower(
+                                    CultureInfo.CurrentCulture).Split(','),
+                                    extension.ToLower(CultureInfo.CurrentCulture)) >= 0;
                             }
                             // A file goes on the shared no-page list only when it has no pages and
                             // no matching extension; the list drives the cloud mark.

@@ -187,7 +187,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // ユーザ設定画面で指定できないファイル情報を設定
                 this.userInfo.createUser = fileProperty[0].creator;
                 this.userInfo.sz = (uint)Marshal.SizeOf(typeof(DWTOEXT_FILEUSERINFO));
-                string remotePath = this.UrlInfo.FolderID;
+                // Only the part after the last colon of the folder ID is recorded.
+                string[] tempKey = this.UrlInfo.FolderID.Split(":".ToCharArray());
+                string remotePath = tempKey[tempKey.Length - 1];
                 // ファイルリストに含まれていなければ追加
                 if( ! DWTOWebAPIOperation.HasMoveFileList.Contains( remotePath ) )
                 {
@@ -206,7 +208,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     string uploadedFileURI;
                     // アップロード
                     DWTOWebAPIOperation.WebapiServer.UploadFile(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions, this.UrlInfo.FolderID,
-                        this.GetLocalFileProperty(this.file), this.file,false, out uploadedFileURI);
+                        this.GetLocalFileProperty(this.file), this.file, this.isDeleteFlg, out uploadedFileURI);
                     wfolderCommunicationModel.FileProperty[] fileProperty;
                     // ファイルのプロパティを取得
                     DWTOWebAPIOperation.WebapiServer.GetFileProperty(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions, uploadedFileURI, out fileProperty);
@@ -224,8 +226,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     // ユーザ設定画面で指定できないファイル情報を設定
                     this.userInfo.createUser = fileProperty[0].creator;
                     this.userInfo.sz = (uint)Marshal.SizeOf(typeof(DWTOEXT_FILEUSERINFO));
-                    // Unlike the first attempt, the retry records only the part after the last
-                    // colon of the folder ID.
+                    // As in the first attempt, only the part after the last colon is recorded.
                     string[] tempKey = this.UrlInfo.FolderID.Split(":".ToCharArray());
                     string remotePath = tempKey[tempKey.Length - 1];
                     // ファイルリストに含まれていなければ追加

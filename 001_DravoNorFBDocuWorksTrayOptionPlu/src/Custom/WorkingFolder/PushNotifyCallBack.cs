@@ -44,8 +44,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 }
                 else
                 {
-                    // Convert.ToInt32 throws FormatException if the data is not numeric.
-                    DWTOPushOperation.GetInstance().PollingErrorCodeDic[data.channel] = Convert.ToInt32(data.data);
+                    // Data that is not a number (a success that is not a change) stores 0.
+                    int errorCode;
+                    int.TryParse(data.data, out errorCode);
+                    DWTOPushOperation.GetInstance().PollingErrorCodeDic[data.channel] = errorCode;
                 }
             }
         }

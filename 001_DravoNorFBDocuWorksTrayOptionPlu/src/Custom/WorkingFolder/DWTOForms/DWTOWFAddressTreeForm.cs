@@ -56,7 +56,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
             InitializeComponent();
             this.fileOperation = fileOperation;
 
-            iconList = new ImageList();
+            // The list goes into components, so Dispose releases it with the form.
+            this.components = new System.ComponentModel.Container();
+            iconList = new ImageList(this.components);
             // Icon keys must match the image keys given to the nodes. A node whose image key is
             // not in this list shows no matching icon.
             iconList.ColorDepth = NativeMethods.DesktopColorDepth;
