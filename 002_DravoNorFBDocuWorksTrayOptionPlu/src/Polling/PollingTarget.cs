@@ -383,10 +383,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Po
                     }
                 }
 
-                using (Stream statement = webRequest.GetRequestStream())
-                {
-                    statement.Write(bytes, 0, bytes.Length);
-                }
+                Stream statement = webRequest.GetRequestStream();
+                statement.Write(bytes, 0, bytes.Length);
+                statement.Close();
                 webResponse = (HttpWebResponse)webRequest.GetResponse();
 
                 // In KB995766, HTTP status code for successful access is changed from 200 to 207.
