@@ -208,7 +208,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// <param name="errMsg"></param>
         public static void ParsePollingError(string msg, out string errCode, out string errMsg)
         {
-            errCode = "-10060";
+            errCode = Constant.BadResponseError;
             errMsg = string.Empty;
             JSONDictionary jsonData = JSONDictionary.FromObject(msg) as JSONDictionary;
             if (null != jsonData && jsonData.ContainsKey("error"))
@@ -413,9 +413,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 if (0 == string.Compare(statusCode, "NotFound") && String.IsNullOrEmpty(message))
                 {
                     DeleteChannel(channel);
-                    string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", 9);
+                    string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.POLLING_NOT_EXIST);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    result = Constant.CLIENTERROR_HRESULT_INFOS[9];
+                    result = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_NOT_EXIST];
                     throw new COMException(string.Empty, result);
                 }
                 else if (message.Contains("error"))
@@ -430,47 +430,47 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     {
                         Logger.Debug(Logger.CreateDebugMessage(cabinetId, Constant.LogCode_Debug[10], "End", "StatusCode:" + errorCode), pushNotifyLogInfo.logPath);
                     }
-                    if (errorCode.Equals("-10010"))
+                    if (errorCode.Equals(Constant.InvalidSessionIdException))
                     {
                         DeleteChannel(channel);
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", 4);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", Constant.Error_InvalidSessionIdException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[4];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_InvalidSessionIdException];
                         throw new COMException(string.Empty, result);
                     }
-                    else if (errorCode.Equals("-10011"))
+                    else if (errorCode.Equals(Constant.UnspecifiedSessionIdException))
                     {
                         DeleteChannel(channel);
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", 5);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", Constant.Error_UnspecifiedSessionIdException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[5];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnspecifiedSessionIdException];
                         throw new COMException(string.Empty, result);
                     }
-                    else if (errorCode.Equals("-20010"))
+                    else if (errorCode.Equals(Constant.ServerBusy))
                     {
                         DeleteChannel(channel);
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", 18);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", Constant.Error_ServerBusyException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[18];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_ServerBusyException];
                         throw new COMException(string.Empty, result);
                     }
                     else
                     {
                         DeleteChannel(channel);
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", 12);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", Constant.Error_UnknownException);
                         string strLog = Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty);
                         Logger.Error(strLog + "," + statusCode + "," + message, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[12];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnknownException];
                         throw new COMException(string.Empty, result);
                     }
                 }
                 else
                 {
                     DeleteChannel(channel);
-                    string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", 12);
+                    string errLog = ErrorMessageCreator.GetClientLogCode("Unsubscribe", Constant.Error_UnknownException);
                     string strLog = Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty);
                     Logger.Error(strLog + "," + statusCode + "," + message, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    result = Constant.CLIENTERROR_HRESULT_INFOS[12];
+                    result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnknownException];
                     throw new COMException(string.Empty, result);
                 }
             }
@@ -497,9 +497,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             {
                 if (0 == string.Compare(statusCode, "NotFound") && String.IsNullOrEmpty(message))
                 {
-                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 9);
+                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.POLLING_NOT_EXIST);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    result = Constant.CLIENTERROR_HRESULT_INFOS[9];
+                    result = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_NOT_EXIST];
                     throw new COMException(string.Empty, result);
                 }
                 else if (message.Contains("error"))
@@ -514,56 +514,56 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     {
                         Logger.Debug(Logger.CreateDebugMessage(cabinetId, Constant.LogCode_Debug[2], "End", "StatusCode:" + errorCode), pushNotifyLogInfo.logPath);
                     }
-                    if (errorCode.Equals("-10030"))
+                    if (errorCode.Equals(Constant.SubscriptionQuotaExceededException))
                     {
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 7);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_SubscriptionQuotaExceededException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[7];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_SubscriptionQuotaExceededException];
                         throw new COMException(string.Empty, result);
                     }
-                    else if (errorCode.Equals("-10010"))
+                    else if (errorCode.Equals(Constant.InvalidSessionIdException))
                     {
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 4);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_InvalidSessionIdException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[4];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_InvalidSessionIdException];
                         throw new COMException(string.Empty, result);
                     }
-                    else if (errorCode.Equals("-10011"))
+                    else if (errorCode.Equals(Constant.UnspecifiedSessionIdException))
                     {
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 5);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_UnspecifiedSessionIdException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[5];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnspecifiedSessionIdException];
                         throw new COMException(string.Empty, result);
                     }
-                    else if (errorCode.Equals("-10040"))
+                    else if (errorCode.Equals(Constant.OperationNotPermittedException))
                     {
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 10);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_OperationNotPermittedException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[10];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_OperationNotPermittedException];
                         throw new COMException(string.Empty, result);
                     }
-                    else if (errorCode.Equals("-20010"))
+                    else if (errorCode.Equals(Constant.ServerBusy))
                     {
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 18);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_ServerBusyException);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[18];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_ServerBusyException];
                         throw new COMException(string.Empty, result);
                     }
                     else
                     {
-                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 12);
+                        string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_UnknownException);
                         string strLog = Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty);
                         Logger.Error(strLog + "," + statusCode + "," + message, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                        result = Constant.CLIENTERROR_HRESULT_INFOS[12];
+                        result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnknownException];
                         throw new COMException(string.Empty, result);
                     }
                 }
                 else
                 {
-                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 12);
+                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_UnknownException);
                     string strLog = Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty);
                     Logger.Error(strLog + "," + statusCode + "," + message, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    result = Constant.CLIENTERROR_HRESULT_INFOS[12];
+                    result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnknownException];
                     throw new COMException(string.Empty, result);
                 }
             }
@@ -591,24 +591,24 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // result holding several statuses raises the first one listed here.
                 if (respondMsg.Contains("not-supported"))
                 {
-                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 15);
+                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_NotSupport);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    int result = Constant.CLIENTERROR_HRESULT_INFOS[15];
+                    int result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_NotSupport];
                     throw new COMException(string.Empty, result);
                 }
                 else if (respondMsg.Contains("non-existence"))
                 {
                     JSONCollection.FromObject(jsonParse["non-existence"].ToString());
-                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 13);
+                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_NonExistenceException);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    int result = Constant.CLIENTERROR_HRESULT_INFOS[13];
+                    int result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_NonExistenceException];
                     throw new COMException(string.Empty, result);
                 }
                 else if (respondMsg.Contains("no-permissions"))
                 {
-                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 14);
+                    string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_NoPermissionException);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                    int result = Constant.CLIENTERROR_HRESULT_INFOS[14];
+                    int result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_NoPermissionException];
                     throw new COMException(string.Empty, result);
                 }
             }
@@ -685,7 +685,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             {
                                 errorChannel.Add(data.channel, false);
                             }
-                            data.data = Constant.CLIENTERROR_HRESULT_INFOS[16].ToString();
+                            data.data = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_InternetAccessException].ToString();
                             // Listener callbacks run on the polling thread. A callback that throws
                             // ends the loop, because no exception is caught here.
                             dicPushNotifyEvent[data.channel].Invoke(ref data);
@@ -758,48 +758,48 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         // These server codes map to client HRESULTs in the same way as in
                         // subscribe handling. Here they are passed to every listener instead of
                         // being thrown. An empty code, from a body with neither "result" nor
-                        // "error", falls into the generic case at index 12.
-                        if (pollingErrorCode.Equals("-10010"))
+                        // "error", falls into the generic case, Error_UnknownException.
+                        if (pollingErrorCode.Equals(Constant.InvalidSessionIdException))
                         {
-                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 4);
+                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_InvalidSessionIdException);
                             Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                            result = Constant.CLIENTERROR_HRESULT_INFOS[4];
+                            result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_InvalidSessionIdException];
                             PushErrorInfo(result);
                         }
-                        else if (pollingErrorCode.Equals("-10011"))
+                        else if (pollingErrorCode.Equals(Constant.UnspecifiedSessionIdException))
                         {
-                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 5);
+                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_UnspecifiedSessionIdException);
                             Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                            result = Constant.CLIENTERROR_HRESULT_INFOS[5];
+                            result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnspecifiedSessionIdException];
                             PushErrorInfo(result);
                         }
-                        else if (pollingErrorCode.Equals("-20000"))
+                        else if (pollingErrorCode.Equals(Constant.InternalServerError))
                         {
-                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 9);
+                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_InternalServerException);
                             Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                            result = Constant.CLIENTERROR_HRESULT_INFOS[9];
+                            result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_InternalServerException];
                             PushErrorInfo(result);
                         }
-                        else if (pollingErrorCode.Equals("-20010"))
+                        else if (pollingErrorCode.Equals(Constant.ServerBusy))
                         {
-                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 18);
+                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_ServerBusyException);
                             Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                            result = Constant.CLIENTERROR_HRESULT_INFOS[18];
+                            result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_ServerBusyException];
                             PushErrorInfo(result);
                         }
-                        else if (pollingErrorCode.Equals("-10060"))
+                        else if (pollingErrorCode.Equals(Constant.BadResponseError))
                         {
-                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 19);
+                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_BadResponseException);
                             Logger.Error(Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                            result = Constant.CLIENTERROR_HRESULT_INFOS[19];
+                            result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_BadResponseException];
                             PushErrorInfo(result);
                         }
                         else
                         {
-                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", 12);
+                            string errLog = ErrorMessageCreator.GetClientLogCode("Subscribe", Constant.Error_UnknownException);
                             string strLog = Logger.CreateLogMessage(cabinetId + "," + errLog, string.Empty, string.Empty, string.Empty);
                             Logger.Error(strLog + "," + statusCode + "," + message, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
-                            result = Constant.CLIENTERROR_HRESULT_INFOS[12];
+                            result = Constant.CLIENTERROR_HRESULT_INFOS[Constant.Error_UnknownException];
                             PushErrorInfo(result);
                         }
                     }
@@ -811,9 +811,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 }
                 // Floor of one minute. Example: intervals of 30000 and 90000 give a minimum of
                 // 30000, which is raised to 60000.
-                if (pollingInterval < 60000)
+                if (pollingInterval < Constant.MillisecondUnit)
                 {
-                    pollingInterval = 60000;
+                    pollingInterval = Constant.MillisecondUnit;
 
                 }
                 Thread.Sleep(pollingInterval);

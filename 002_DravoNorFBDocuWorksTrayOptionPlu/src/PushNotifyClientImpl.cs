@@ -223,7 +223,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         webSocketTransport.AddErrorListener(this);
 
                         Handshake();
-                        BlockThreadProcess(string.Empty, 180000);
+                        BlockThreadProcess(string.Empty, Constant.ClientTimeout);
                     }
                 }
                 else
@@ -483,7 +483,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             BayeuxChannel bc = new BayeuxChannel(channel, false);
                             bayeuxSession.ChannelList.Add(bc);
                             bayeuxSession.State = BayeuxState.Subscribing;
-                            BlockThreadProcess(string.Empty, 180000);
+                            BlockThreadProcess(string.Empty, Constant.ClientTimeout);
                         }
                     }
                     else
@@ -541,7 +541,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // This is the number of whole minutes since the last failed login, using
                 // local-time milliseconds. For example, a failure 14 min 50 s ago gives 14, which
                 // is within the 15-minute window.
-                double sabun = Math.Floor((new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - this.pollingLoginFailedTime) / (1000 * 60));
+                double sabun = Math.Floor((new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - this.pollingLoginFailedTime) / Constant.MillisecondUnit);
 
                 // A difference of zero or less (same minute, or the local clock moved back)
                 // restarts the window from now. This prevents a negative value from shortening the
@@ -554,14 +554,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // After one or two failures, logins are blocked for 15 minutes. After three or
                 // four, they are blocked for 30 minutes. The count never exceeds 4.
                 if ((this.pollingLoginFailedCount == 1 || this.pollingLoginFailedCount == 2)){
-                    if (sabun <= 15)
+                    if (sabun <= Constant.PollingIntervalFifteenMin)
                     {
                         // A blocked attempt throws without contacting the server and does not
                         // change the failure count or time.
                         throw new System.Runtime.InteropServices.COMException(string.Empty, Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_UNAUTHORIZED]);
                     }
                 }else{
-                    if (sabun <= 30)
+                    if (sabun <= Constant.PollingIntervalThirtyMin)
                     {
                         throw new System.Runtime.InteropServices.COMException(string.Empty, Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_UNAUTHORIZED]);
                     }
@@ -636,14 +636,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 
                 // Known server error codes are mapped to specific HRESULTs. Any other code falls
                 // through to the communication-error HRESULT below.
-                if (statusCode.Equals("-10000") == true)
+                if (statusCode.Equals(Constant.AuthenticationFailedException) == true)
                 {
                     string log = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.POLLING_INVALID_PARAM);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_INVALID_PARAM];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
                 }
-                else if (statusCode.Equals("-10020") == true)
+                else if (statusCode.Equals(Constant.UnregisteredUserException) == true)
                 {
                     // サーバ側で例外が発生
                     string log = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.POLLING_OTHER);
@@ -651,28 +651,28 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_OTHER];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
                 }
-                else if (statusCode.Equals("-10031") == true)
+                else if (statusCode.Equals(Constant.SessionQuotaExceededException) == true)
                 {
                     string log = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.POLLING_UNACCTIVED_DATAINVALID);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_UNACCTIVED_DATAINVALID];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
                 }
-                else if (statusCode.Equals("-10010") == true)
+                else if (statusCode.Equals(Constant.InvalidSessionIdException) == true)
                 {
                     string log = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.POLLING_CABINET_AUTHENTIC_FAIL);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_CABINET_AUTHENTIC_FAIL];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
                 }
-                else if (statusCode.Equals("-10051") == true)
+                else if (statusCode.Equals(Constant.UnspecifiedCabinetIdException) == true)
                 {
                     string log = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.POLLING_SERVER_IDENTIFY_LOGIN_COUNT);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_SERVER_IDENTIFY_LOGIN_COUNT];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
                 }
-                else if (statusCode.Equals("-20010") == true)
+                else if (statusCode.Equals(Constant.ServerBusy) == true)
                 {
                     string log = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.POLLING_UNAUTHORIZED);
                     Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
@@ -793,7 +793,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             // Local registration is removed only after the server confirms. On a
                             // failure or timeout, BlockThreadProcess throws and the channel stays
                             // registered.
-                            BlockThreadProcess(string.Empty, 180000);
+                            BlockThreadProcess(string.Empty, Constant.ClientTimeout);
                             //購読解除できたら、リストから削除
                             bayeuxSession.ChannelList.Remove(bc);
                             lock (thisLock)
@@ -980,21 +980,21 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         Logger.Debug(Logger.CreateDebugMessage(cabinetId, Constant.LogCode_Debug[(int)PushNotifyDebugLogCode.LOGOUT_RESULT_INCLUDE_ERROR], "End", "StatusCode:" + statusCode), pushNotifyLogInfo.logPath);
                     }
 
-                    if (statusCode.Equals("-10010") == true)
+                    if (statusCode.Equals(Constant.InvalidSessionIdException) == true)
                     {
                         string log = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.POLLING_CABINET_AUTHENTIC_FAIL);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                         hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_CABINET_AUTHENTIC_FAIL];
                         throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                     }
-                    else if (statusCode.Equals("-10011") == true)
+                    else if (statusCode.Equals(Constant.UnspecifiedSessionIdException) == true)
                     {
                         string log = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.POLLING_NOTHINGTARGET);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                         hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_NOTHINGTARGET];
                         throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                     }
-                    else if (statusCode.Equals("-20010") == true)
+                    else if (statusCode.Equals(Constant.ServerBusy) == true)
                     {
                         string log = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.POLLING_UNAUTHORIZED);
                         Logger.Error(Logger.CreateLogMessage(cabinetId + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
@@ -1099,21 +1099,21 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             Logger.Debug(Logger.CreateDebugMessage(tmpKeyValue, Constant.LogCode_Debug[(int)PushNotifyDebugLogCode.LOGOUT_RESULT_INCLUDE_ERROR], "End", "StatusCode:" + statusCode), pushNotifyLogInfo.logPath);
                         }
 
-                        if (statusCode.Equals("-10010") == true)
+                        if (statusCode.Equals(Constant.InvalidSessionIdException) == true)
                         {
                             string log = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.POLLING_CABINET_AUTHENTIC_FAIL);
                             Logger.Error(Logger.CreateLogMessage(tmpKeyValue + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                             hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_CABINET_AUTHENTIC_FAIL];
                             throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                         }
-                        else if (statusCode.Equals("-10011") == true)
+                        else if (statusCode.Equals(Constant.UnspecifiedSessionIdException) == true)
                         {
                             string log = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.POLLING_NOTHINGTARGET);
                             Logger.Error(Logger.CreateLogMessage(tmpKeyValue + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                             hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_NOTHINGTARGET];
                             throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                         }
-                        else if (statusCode.Equals("-20010") == true)
+                        else if (statusCode.Equals(Constant.ServerBusy) == true)
                         {
                             string log = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.POLLING_UNAUTHORIZED);
                             Logger.Error(Logger.CreateLogMessage(tmpKeyValue + "," + log, string.Empty, string.Empty, string.Empty), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
@@ -1169,7 +1169,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 if (pollingFlag != true)
                 {
                     this.Disconnect();
-                    BlockThreadProcess(string.Empty, 180000);
+                    BlockThreadProcess(string.Empty, Constant.ClientTimeout);
 
                     // ThreadConnect()のスレッドを停止する
                     if (oThread != null && oThread.IsAlive == true)
@@ -1634,7 +1634,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             // A transport error goes through the waiting routine with "error", which throws on its
             // first check after 500 ms. The error therefore surfaces on the thread that raised the
             // event.
-            BlockThreadProcess("error", 180000);
+            BlockThreadProcess("error", Constant.ClientTimeout);
         }
 
         /// <summary>
@@ -1650,7 +1650,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             do
             {
                 //小刻みにブロックする
-                System.Threading.Thread.Sleep(500);
+                System.Threading.Thread.Sleep(Constant.ThreadCommonSleepInterval);
 
                 //WebSocketエラー処理の場合、即時にエラーリターンする
                 if (msg.Equals("error"))
@@ -1752,7 +1752,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 
                 // Time advances only by the sleep length, so the time spent inside callbacks is
                 // not counted. With 180000 the method makes up to 361 checks, about 180.5 seconds.
-                waitTime = waitTime + 500;
+                waitTime = waitTime + Constant.ThreadCommonSleepInterval;
 
             }
             while (waitTime <= clientTimeout);

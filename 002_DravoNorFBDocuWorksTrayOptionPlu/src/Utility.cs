@@ -60,12 +60,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             }
             catch (WebException wex)
             {
-                Logger.HrError(options.logPath, options.logFlag, "DoLogin", Common.Constant.LogCode[22], checkInfo.cabinetId, wex);
+                Logger.HrError(options.logPath, options.logFlag, "DoLogin", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], checkInfo.cabinetId, wex);
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.HrError(options.logPath, options.logFlag, "DoLogin", Common.Constant.LogCode[22], checkInfo.cabinetId, ex);
+                Logger.HrError(options.logPath, options.logFlag, "DoLogin", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], checkInfo.cabinetId, ex);
                 throw;
             }
         }
@@ -94,7 +94,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             }   
             catch (Exception ex)
             {
-                Logger.HrError(options.logPath, options.logFlag, "DoLogout", Common.Constant.LogCode[22], string.Empty, ex);
+                Logger.HrError(options.logPath, options.logFlag, "DoLogout", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], string.Empty, ex);
                 throw;
             }
         }
@@ -237,7 +237,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             catch (WebException ex)
             {
                 isWebException = true;
-                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[22], string.Empty, ex);
+                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], string.Empty, ex);
                 // When the server answered with an error status, its body is read and rethrown as
                 // the message of a new WebException, so callers can hand it to
                 // ParseLogDataFromWFS.
@@ -260,7 +260,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             }
             catch (Exception ex)
             {
-                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[22], string.Empty, ex);
+                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], string.Empty, ex);
                 throw;
             }
             finally
@@ -291,7 +291,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         }
                         catch (Exception ex)
                         {
-                            Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[22], string.Empty, ex);
+                            Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], string.Empty, ex);
 
                             if (stream != null)
                             {
@@ -428,9 +428,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 while (i > 0)
                 {
                     force = true;
-                    // 125 is '}', the only point where a cancel is checked, so the cut always
+                    // '}' is the only point where a cancel is checked, so the cut always
                     // follows a closed object.
-                    if (i == 125 && UserCancel)
+                    if (i == Common.Constant.RIGHTBRACESCHAR && UserCancel)
                     {
                         reader.Append((char)i);
                         // Characters after the '}' are buffered while they all belong to the
@@ -500,16 +500,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     }
                 }
 
-                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[22], string.Empty, ex);
+                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], string.Empty, ex);
                 throw new WebException(webReader);
 
             }
             catch (Exception ex)
             {
-                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[22], string.Empty, ex);
+                Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], string.Empty, ex);
                 // Any non-HTTP failure, including a bad URI or a stream read error, reaches the
                 // caller only as this fixed COM HRESULT; the original exception is only logged.
-                throw new System.Runtime.InteropServices.COMException(string.Empty, -2147155690);
+                throw new System.Runtime.InteropServices.COMException(string.Empty, Common.Constant.ERROR_JSONPARSEEXCEPTION);
             }
             finally
             {
@@ -544,7 +544,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 
         /// <summary>
         /// Always throws: each known server error code in the "error" object maps to its own client
-        /// log code and HRESULT, and any other code falls back to index 12.
+        /// log code and HRESULT, and any other code falls back to Error_UnknownException.
         /// </summary>
         public void ParseLogDataFromWFS(PushCheckInfo checkInfo, PushCommunicationOptions options, string message)
         {
@@ -560,92 +560,92 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             // lookup before any mapping happens.
             errorJson = JSONDictionary.FromObject(contentJson["error"].ToString());
             dwwfResoutErrorCode = errorJson["code"].ToString();
-            if (dwwfResoutErrorCode.Equals("-10000"))
+            if (dwwfResoutErrorCode.Equals(Common.Constant.AuthenticationFailedException))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 3);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_AuthenticationFailedException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[3];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_AuthenticationFailedException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-10010"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.InvalidSessionIdException))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 4);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_InvalidSessionIdException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[4];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_InvalidSessionIdException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-10011"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.UnspecifiedSessionIdException))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 5);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_UnspecifiedSessionIdException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[5];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_UnspecifiedSessionIdException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-10020"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.UnregisteredUserException))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 6);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_UnregisteredUserException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[6];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_UnregisteredUserException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-10031"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.SessionQuotaExceededException))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 8);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_SessionQuotaExceededException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[8];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_SessionQuotaExceededException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-10040"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.OperationNotPermittedException))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 10);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_OperationNotPermittedException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[10];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_OperationNotPermittedException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-10051"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.UnspecifiedCabinetIdException))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 17);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_UnspecifiedCabinetIdException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[17];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_UnspecifiedCabinetIdException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-20000"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.InternalServerError))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 9);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_InternalServerException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[9];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_InternalServerException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-20010"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.ServerBusy))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 18);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_ServerBusyException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[18];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_ServerBusyException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals("-10060"))
+            else if (dwwfResoutErrorCode.Equals(Common.Constant.BadResponseError))
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 19);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_BadResponseException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[19];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_BadResponseException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
             else
             {
-                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", 12);
+                logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_UnknownException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
                     string.Empty, string.Empty, string.Empty), options.logFlag, options.logPath);
-                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[12];
+                hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_UnknownException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
         }

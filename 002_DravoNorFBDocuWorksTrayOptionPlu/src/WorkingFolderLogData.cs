@@ -49,7 +49,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             }
             catch (WebException ex)
             {
-                Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_DOLOGINFORLOGDATA, Constant.LogCode[22], checkInfo.cabinetId, ex);
+                Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_DOLOGINFORLOGDATA, Constant.LogCode[(int)ATCErrorCode.UNKNOWN], checkInfo.cabinetId, ex);
                 utility.ParseLogDataFromWFS(checkInfo, options, ex.Message);
                 throw;
             }
@@ -82,7 +82,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 }
                 catch (COMException ex)
                 {
-                    Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_GETDESERIALIZEDDATATABLE, Constant.LogCode[22], checkInfo.cabinetId, ex);
+                    Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_GETDESERIALIZEDDATATABLE, Constant.LogCode[(int)ATCErrorCode.UNKNOWN], checkInfo.cabinetId, ex);
                     throw;
                 }
             }
@@ -95,7 +95,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 catch (Exception ex)
                 {
                     // The events are already read; a failed logout is only logged.
-                    Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_DOLOGOUTFORLOGDATA, Constant.LogCode[22], checkInfo.cabinetId, ex);
+                    Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_DOLOGOUTFORLOGDATA, Constant.LogCode[(int)ATCErrorCode.UNKNOWN], checkInfo.cabinetId, ex);
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             }
             catch (WebException ex)
             {
-                Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_GETLOGDATABYHTTP, Constant.LogCode[22], checkInfo.cabinetId, ex);
+                Logger.HrError(options.logPath, options.logFlag, Constant.DWWF_LOG_GETLOGDATABYHTTP, Constant.LogCode[(int)ATCErrorCode.UNKNOWN], checkInfo.cabinetId, ex);
                 utility.ParseLogDataFromWFS(checkInfo, options, ex.Message);
                 throw;
             }

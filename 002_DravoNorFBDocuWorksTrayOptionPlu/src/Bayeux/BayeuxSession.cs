@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Common;
 
 namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Bayeux
 {
@@ -177,10 +178,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
             clientId = string.Empty;
             // The session starts with no channels.
             channelList = new Collection<BayeuxChannel>();
-            // Same value as Constant.TimeoutValue; change both together.
-            timeout = 2500;
-            // Same value as Constant.IntervalValue; change both together.
-            interval = 5000;
+            timeout = Constant.TimeoutValue;
+            interval = Constant.IntervalValue;
             // A new session starts before the handshake.
             state = BayeuxState.Unconnected;
             // Starts empty so readers never see null unless it is set later.

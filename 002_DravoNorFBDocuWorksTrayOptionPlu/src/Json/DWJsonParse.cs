@@ -3,6 +3,7 @@ using System.Data;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json;
+using DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Common;
 
 namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Json
 {
@@ -138,7 +139,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Js
             }
             catch (Exception)
             {
-                throw new COMException(string.Empty, -2147155690);
+                throw new COMException(string.Empty, Constant.ERROR_JSONPARSEEXCEPTION);
             }
         }
 
