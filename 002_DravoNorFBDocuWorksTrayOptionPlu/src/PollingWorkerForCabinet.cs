@@ -106,7 +106,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             // that case.
             if (null == pollingThread || (!pollingThread.IsAlive))
             {
-                pollingThread = new Thread(new ThreadStart(WaitingPollingDataForSubcribe));
+                pollingThread = new Thread(new ThreadStart(WaitingPollingDataForSubscribe));
                 pollingThread.Start();
             }
         }
@@ -278,7 +278,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             else
             {
                 // Repeat subscribe. The event is added only if it is missing, and the interval is
-                // never set, so GetMinPollingInverval leaves this channel out.
+                // never set, so GetMinPollingInterval leaves this channel out.
                 PushNotifyEvent pushNotifyEvent = new PushNotifyEvent((callback as IPushNotify).PushNotify);
                 lock (thisLock)
                 {
@@ -363,8 +363,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                 {
                     string key = kvp.Key.ToString();
-                    string[] _key = key.Split('@');
-                    lstKey.Add(key.Substring(_key[0].Length + 1));
+                    string[] keyParts = key.Split('@');
+                    lstKey.Add(key.Substring(keyParts[0].Length + 1));
                 }
             }
             int count = 0;
@@ -652,7 +652,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// <summary>
         /// Waiting polling data for subscribe
         /// </summary>
-        private void WaitingPollingDataForSubcribe()
+        private void WaitingPollingDataForSubscribe()
         {
             int result;
             string message = string.Empty;
@@ -807,7 +807,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 //get the smallest polling interval in all channels
                 lock (thisLock)
                 {
-                    pollingInterval = GetMinPollingInverval();
+                    pollingInterval = GetMinPollingInterval();
                 }
                 // Floor of one minute. Example: intervals of 30000 and 90000 give a minimum of
                 // 30000, which is raised to 60000.
@@ -862,17 +862,17 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// Get the minimum interval in all polling object
         /// </summary>
         /// <returns></returns>
-        private int GetMinPollingInverval()
+        private int GetMinPollingInterval()
         {
             int pollingInterval = 0;
             int timeInterval = 0;
-            bool bFlag = false;
+            bool hasInterval = false;
             foreach (KeyValuePair<string, int> kvp in dicPushNotifyInterval)
             {
-                if (!bFlag)
+                if (!hasInterval)
                 {
                     pollingInterval = Convert.ToInt32(kvp.Value.ToString());
-                    bFlag = true;
+                    hasInterval = true;
                 }
                 else
                 {
@@ -908,19 +908,19 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     // carry update times.
                     foreach (KeyValuePair<string, object> dic in jsonParseGet)
                     {
-                        string _dic = dic.Value.ToString();
-                        if (!(string.IsNullOrEmpty(_dic)))
+                        string updateInfo = dic.Value.ToString();
+                        if (!(string.IsNullOrEmpty(updateInfo)))
                         {
-                            if (_dic != "NoContent")
+                            if (updateInfo != "NoContent")
                             {
-                                JSONDictionary _jsonParseGet = JSONDictionary.FromObject(_dic) as JSONDictionary;
+                                JSONDictionary jsonUpdateInfo = JSONDictionary.FromObject(updateInfo) as JSONDictionary;
                                 if (Logger.IsDebugMode())
                                 {
                                     ArrayList arrayList = new ArrayList();
-                                    arrayList.Add("dic(key|value) :" + dic.Key + "|" + _jsonParseGet.ToString());
+                                    arrayList.Add("dic(key|value) :" + dic.Key + "|" + jsonUpdateInfo.ToString());
                                     Logger.Debug(Logger.CreateDebugMessage(cabinetId, Constant.LogCode_Debug[7], "Begin", arrayList), pushNotifyLogInfo.logPath);
                                 }
-                                ParsePollingData(_jsonParseGet, dic);
+                                ParsePollingData(jsonUpdateInfo, dic);
                                 if (Logger.IsDebugMode())
                                 {
                                     Logger.Debug(Logger.CreateDebugMessage(cabinetId, Constant.LogCode_Debug[7], "End", string.Empty), pushNotifyLogInfo.logPath);
@@ -979,10 +979,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                                     foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                                     {
                                         string key = kvp.Key.ToString();
-                                        string _channel = channel.Replace("vk:", "");
+                                        string plainChannel = channel.Replace("vk:", "");
                                         // Matches keys that end with the folder, with or without
                                         // the "vk:" prefix, so folder "1" does not match "12".
-                                        if (key.EndsWith(channel) || key.EndsWith(_channel))
+                                        if (key.EndsWith(channel) || key.EndsWith(plainChannel))
                                         {
                                             PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
                                             data.channel = key;

@@ -54,7 +54,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// <summary>切断結果フラグ</summary>
         private bool disconnectFlag;
         /// <summary>ハンドシェイク失敗フラグ</summary>
-        private bool handshakeFaileFlag;
+        private bool handshakeFailFlag;
         /// <summary>接続失敗フラグ</summary>
         private bool connectFailFlag;
         /// <summary>購読失敗フラグ</summary>
@@ -64,7 +64,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// <summary>切断失敗フラグ</summary>
         private bool disconnectFailFlag;
         /// <summary>スレッド</summary>
-        private Thread oThread = null;
+        private Thread connectThread = null;
         /// <summary>接続メッセージ受信時通知用デリゲート</summary>
         private Dictionary<string, PushNotifyEvent> dicPushNotifyEvent = null;
         /// <summary>キャビネットを開いた情報(Key：キャビネットID、Value：通知のURL)</summary>
@@ -159,7 +159,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             subscribeFlag = false;
             unsubscribeFlag = false;
             disconnectFlag = false;
-            handshakeFaileFlag = false;
+            handshakeFailFlag = false;
             connectFailFlag = false;
             subscribeFailFlag = false;
             unsubscribeFailFlag = false;
@@ -541,12 +541,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // This is the number of whole minutes since the last failed login, using
                 // local-time milliseconds. For example, a failure 14 min 50 s ago gives 14, which
                 // is within the 15-minute window.
-                double sabun = Math.Floor((new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - this.pollingLoginFailedTime) / Constant.MillisecondUnit);
+                double elapsedMinutes = Math.Floor((new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds - this.pollingLoginFailedTime) / Constant.MillisecondUnit);
 
                 // A difference of zero or less (same minute, or the local clock moved back)
                 // restarts the window from now. This prevents a negative value from shortening the
                 // back-off.
-                if (sabun <= 0)
+                if (elapsedMinutes <= 0)
                 {
                     this.pollingLoginFailedTime = new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
                 }
@@ -554,14 +554,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // After one or two failures, logins are blocked for 15 minutes. After three or
                 // four, they are blocked for 30 minutes. The count never exceeds 4.
                 if ((this.pollingLoginFailedCount == 1 || this.pollingLoginFailedCount == 2)){
-                    if (sabun <= Constant.PollingIntervalFifteenMin)
+                    if (elapsedMinutes <= Constant.PollingIntervalFifteenMin)
                     {
                         // A blocked attempt throws without contacting the server and does not
                         // change the failure count or time.
                         throw new System.Runtime.InteropServices.COMException(string.Empty, Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_UNAUTHORIZED]);
                     }
                 }else{
-                    if (sabun <= Constant.PollingIntervalThirtyMin)
+                    if (elapsedMinutes <= Constant.PollingIntervalThirtyMin)
                     {
                         throw new System.Runtime.InteropServices.COMException(string.Empty, Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.POLLING_UNAUTHORIZED]);
                     }
@@ -681,16 +681,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 }
 
                 /***** ポーリングエラーの規定外のエラーの場合は、「通信エラー」扱い処理 *****/
-                string lg = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
-                string message = Logger.CreateLogMessage(cabinetId + "," + lg, string.Empty, string.Empty, string.Empty);
+                string logCode = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
+                string message = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
                 Logger.Error(message + "," + response.ToString() + "," + result.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                 hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
             }
             else
             {
-                string lg = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
-                string message = Logger.CreateLogMessage(cabinetId + "," + lg, string.Empty, string.Empty, string.Empty);
+                string logCode = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
+                string message = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
                 Logger.Error(message + "," + response.ToString() + "," + result.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                 hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
@@ -1003,17 +1003,17 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     }
 
                     /***** ポーリングエラーの規定外のエラーの場合は、「通信エラー」扱い処理 *****/
-                    string lgLogout = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
-                    string log1 = Logger.CreateLogMessage(cabinetId + "," + lgLogout, string.Empty, string.Empty, string.Empty);
-                    Logger.Error(log1 + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                    string logCode = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
+                    string logMessage = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
+                    Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                 }
                 else
                 {
-                    string lgLogout = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
-                    string log1 = Logger.CreateLogMessage(cabinetId + "," + lgLogout, string.Empty, string.Empty, string.Empty);
-                    Logger.Error(log1 + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                    string logCode = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
+                    string logMessage = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
+                    Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                 }
@@ -1122,17 +1122,17 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         }
 
                         /***** ポーリングエラーの規定外のエラーの場合は、「通信エラー」扱い処理 *****/
-                        string lgclo = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.COOPERATION_COMM_FAILED);
-                        string log1 = Logger.CreateLogMessage(tmpKeyValue + "," + lgclo, string.Empty, string.Empty, string.Empty);
-                        Logger.Error(log1 + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                        string logCode = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.COOPERATION_COMM_FAILED);
+                        string logMessage = Logger.CreateLogMessage(tmpKeyValue + "," + logCode, string.Empty, string.Empty, string.Empty);
+                        Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                         hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                         throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                     }
                     else
                     {
-                        string lgclose = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.COOPERATION_COMM_FAILED);
-                        string log1 = Logger.CreateLogMessage(tmpKeyValue + "," + lgclose, string.Empty, string.Empty, string.Empty);
-                        Logger.Error(log1 + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                        string logCode = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.COOPERATION_COMM_FAILED);
+                        string logMessage = Logger.CreateLogMessage(tmpKeyValue + "," + logCode, string.Empty, string.Empty, string.Empty);
+                        Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                         hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                         throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                     }
@@ -1172,9 +1172,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     BlockThreadProcess(string.Empty, Constant.ClientTimeout);
 
                     // ThreadConnect()のスレッドを停止する
-                    if (oThread != null && oThread.IsAlive == true)
+                    if (connectThread != null && connectThread.IsAlive == true)
                     {
-                        oThread.Abort();
+                        connectThread.Abort();
                     }
                     webSocketTransport.Close();
                 }
@@ -1276,8 +1276,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 // as failed, so a waiting BlockThreadProcess throws.
                 if (bayeuxSession.Interval > 0) 
                 {
-                    oThread = new Thread(new ThreadStart(this.GetConnection));
-                    oThread.Start();
+                    connectThread = new Thread(new ThreadStart(this.GetConnection));
+                    connectThread.Start();
                 }
                 else
                 {
@@ -1480,7 +1480,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 
                     bayeuxSession.ErrorInfo = BayeuxMessageUtility.GetValueFromResponse(msg, "error");
                     bayeuxSession.State = BayeuxState.Invalid;
-                    handshakeFaileFlag = true;
+                    handshakeFailFlag = true;
 
                     break;
 
@@ -1658,17 +1658,17 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     hrCode = Constant.Prefix_HResult_Infos[(int)HResult_Client.WST_ON_ERROR];
 
                     // ThreadConnect()のスレッドを停止する
-                    if (oThread != null && oThread.IsAlive == true)
+                    if (connectThread != null && connectThread.IsAlive == true)
                     {
-                        oThread.Abort();
+                        connectThread.Abort();
                     }
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                 }
 
                 //メッセージ受信によるエラー判定
-                if (handshakeFaileFlag)
+                if (handshakeFailFlag)
                 {
-                    handshakeFaileFlag = false;
+                    handshakeFailFlag = false;
                     hrCode = Constant.Prefix_HResult_Infos[(int)HResult_Client.NOTIFICATION_CLIENT_4096];
                     Logger.Error(hrCode.ToString("X2", this.culture), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
 

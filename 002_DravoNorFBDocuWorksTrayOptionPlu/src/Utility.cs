@@ -106,24 +106,24 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         private string CreateRequestDataForLogin(PushCheckInfo checkInfo)
         {
             string requestData = string.Empty;
-            JSONDictionary jsonParameter1 = new JSONDictionary();
-            JSONDictionary jsonParameter2 = new JSONDictionary();
+            JSONDictionary jsonRequestObject = new JSONDictionary();
+            JSONDictionary jsonCredentialsObject = new JSONDictionary();
 
-            jsonParameter1.Add("method", "login");
+            jsonRequestObject.Add("method", "login");
             if (!string.IsNullOrEmpty(checkInfo.userName))
             {
-                jsonParameter2.Add("userId", checkInfo.userName);
+                jsonCredentialsObject.Add("userId", checkInfo.userName);
                 // Only the password has backslashes doubled before it goes into the JSON, so a
                 // password "a\b" is sent as "a\\b"; a null password with a non-empty userName
                 // throws here.
-                jsonParameter2.Add("password", checkInfo.password.Replace("\\", "\\\\")); 
+                jsonCredentialsObject.Add("password", checkInfo.password.Replace("\\", "\\\\")); 
             }
 
-            JSONDictionary jsonParameter3 = new JSONDictionary();
-            jsonParameter3.Add("credentials", jsonParameter2);
+            JSONDictionary paramsObject = new JSONDictionary();
+            paramsObject.Add("credentials", jsonCredentialsObject);
 
-            jsonParameter1.Add("params", jsonParameter3);
-            requestData = jsonParameter1.ToString();
+            jsonRequestObject.Add("params", paramsObject);
+            requestData = jsonRequestObject.ToString();
 
             return requestData;
         }
@@ -135,18 +135,18 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         private string CreateDebugInfoForLogin()
         {
             string requestData = string.Empty;
-            JSONDictionary jsonParameter1 = new JSONDictionary();
-            JSONDictionary jsonParameter2 = new JSONDictionary();
+            JSONDictionary jsonRequestObject = new JSONDictionary();
+            JSONDictionary jsonCredentialsObject = new JSONDictionary();
 
-            jsonParameter1.Add("method", "login");
-            jsonParameter2.Add("userId", "*");
-            jsonParameter2.Add("password", "*");
+            jsonRequestObject.Add("method", "login");
+            jsonCredentialsObject.Add("userId", "*");
+            jsonCredentialsObject.Add("password", "*");
 
-            JSONDictionary jsonParameter3 = new JSONDictionary();
-            jsonParameter3.Add("credentials", jsonParameter2);
+            JSONDictionary paramsObject = new JSONDictionary();
+            paramsObject.Add("credentials", jsonCredentialsObject);
 
-            jsonParameter1.Add("params", jsonParameter3);
-            requestData = jsonParameter1.ToString();
+            jsonRequestObject.Add("params", paramsObject);
+            requestData = jsonRequestObject.ToString();
 
             return requestData;
         }
@@ -154,11 +154,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         private string CreateRequestDataForLogout()
         {
             string requestData = string.Empty;
-            JSONDictionary jsonParameter1 = new JSONDictionary();
+            JSONDictionary jsonRequestObject = new JSONDictionary();
 
-            jsonParameter1.Add("method", "logout");
+            jsonRequestObject.Add("method", "logout");
 
-            requestData = jsonParameter1.ToString();
+            requestData = jsonRequestObject.ToString();
 
             return requestData;
         }
@@ -166,13 +166,13 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         ///<summary>
         ///SendRequestForPost
         /// </summary>
-        public string SendRequestForPost(string requstData, string pollingAddress, CookieContainer cookieContainer, out string statusCode, ProxyInfo proxyInfo, PushCommunicationOptions options)
+        public string SendRequestForPost(string requestData, string pollingAddress, CookieContainer cookieContainer, out string statusCode, ProxyInfo proxyInfo, PushCommunicationOptions options)
         {
             ASCIIEncoding ascii = new ASCIIEncoding();
             HttpWebRequest request = null;
             Stream stream = null;
             HttpWebResponse response = null;
-            string reader = string.Empty;
+            string responseText = string.Empty;
             bool isWebException = false;
             try
             {
@@ -183,7 +183,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 }
 
                 // Encode http data as ASCII
-                byte[] requestByte = ascii.GetBytes(requstData);
+                byte[] requestByte = ascii.GetBytes(requestData);
 
                 // set request url connect to
                 Uri requestURL = new Uri(pollingAddress);
@@ -253,9 +253,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     statusCode = response.StatusCode.ToString();
                     using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                     {
-                        reader = sr.ReadToEnd();
+                        responseText = sr.ReadToEnd();
                     }
-                    throw new WebException(reader);
+                    throw new WebException(responseText);
                 }
             }
             catch (Exception ex)
@@ -286,7 +286,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             // after the try block's status assignment.
                             using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                             {
-                                reader = sr.ReadToEnd();
+                                responseText = sr.ReadToEnd();
                             }
                         }
                         catch (Exception ex)
@@ -326,7 +326,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 }
             }
 
-            return reader;
+            return responseText;
         }
 
         /// <summary>
@@ -335,12 +335,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// </summary>
         private void SetProxyToHttpRequest(ProxyInfo proxyInfo, HttpWebRequest request)
         {
-            WebProxy expicitUserProxy = null;
+            WebProxy explicitUserProxy = null;
 
             if (!string.IsNullOrEmpty(proxyInfo.endpoint))
             {
-                expicitUserProxy = new WebProxy(proxyInfo.endpoint);
-                request.Proxy = expicitUserProxy;
+                explicitUserProxy = new WebProxy(proxyInfo.endpoint);
+                request.Proxy = explicitUserProxy;
                 // Both proxy paths drop the request to HTTP/1.0.
                 request.ProtocolVersion = HttpVersion.Version10;
                 
@@ -371,7 +371,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         {
             HttpWebRequest request = null;
             HttpWebResponse response = null;
-            StringBuilder reader = new StringBuilder();
+            StringBuilder responseText = new StringBuilder();
             StringBuilder waitRead = new StringBuilder();
             StreamReader sr = null;
             bool force = true;
@@ -432,7 +432,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     // follows a closed object.
                     if (i == Common.Constant.RIGHTBRACESCHAR && UserCancel)
                     {
-                        reader.Append((char)i);
+                        responseText.Append((char)i);
                         // Characters after the '}' are buffered while they all belong to the
                         // end-flag set; the loop stops when the fourth flag character appears
                         // after the other three have all been seen.
@@ -463,28 +463,28 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         {
                             // Closes the truncated text with "]" and "}" so the returned text
                             // still ends the array and outer object the stream had open.
-                            reader.AppendLine("]").AppendLine("}");
+                            responseText.AppendLine("]").AppendLine("}");
                             break;
                         }
-                        reader.Append(waitRead.ToString());
+                        responseText.Append(waitRead.ToString());
                         waitRead = new StringBuilder();
                         i = sr.Read();
                     }
                     else
                     {
-                        reader.Append((char)i);
+                        responseText.Append((char)i);
                         i = sr.Read();
                     }
                 }
 
                 statusCode = response.StatusCode.ToString();
 
-                return reader.ToString();
+                return responseText.ToString();
 
             }
             catch (WebException ex)
             {
-                string webReader = string.Empty;
+                string errorResponseText = string.Empty;
                 response = (HttpWebResponse)ex.Response;
                 if (response == null)
                 {
@@ -496,12 +496,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
 
                     using (sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                     {
-                        webReader = sr.ReadToEnd();
+                        errorResponseText = sr.ReadToEnd();
                     }
                 }
 
                 Logger.HrError(options.logPath, options.logFlag, "SendRequestForPost", Common.Constant.LogCode[(int)ATCErrorCode.UNKNOWN], string.Empty, ex);
-                throw new WebException(webReader);
+                throw new WebException(errorResponseText);
 
             }
             catch (Exception ex)
@@ -552,15 +552,15 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             JSONDictionary json = new JSONDictionary();
             JSONDictionary contentJson;
             JSONDictionary errorJson;
-            string dwwfResoutErrorCode = string.Empty;
+            string dwwfResultErrorCode = string.Empty;
             string logMessage = string.Empty;
             int hResult = 0;
             contentJson = JSONDictionary.FromObject(message);
             // Expects an "error" object with a "code" member; a message without them fails on the
             // lookup before any mapping happens.
             errorJson = JSONDictionary.FromObject(contentJson["error"].ToString());
-            dwwfResoutErrorCode = errorJson["code"].ToString();
-            if (dwwfResoutErrorCode.Equals(Common.Constant.AuthenticationFailedException))
+            dwwfResultErrorCode = errorJson["code"].ToString();
+            if (dwwfResultErrorCode.Equals(Common.Constant.AuthenticationFailedException))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_AuthenticationFailedException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -568,7 +568,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_AuthenticationFailedException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.InvalidSessionIdException))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.InvalidSessionIdException))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_InvalidSessionIdException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -576,7 +576,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_InvalidSessionIdException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.UnspecifiedSessionIdException))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.UnspecifiedSessionIdException))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_UnspecifiedSessionIdException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -584,7 +584,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_UnspecifiedSessionIdException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.UnregisteredUserException))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.UnregisteredUserException))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_UnregisteredUserException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -592,7 +592,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_UnregisteredUserException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.SessionQuotaExceededException))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.SessionQuotaExceededException))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_SessionQuotaExceededException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -600,7 +600,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_SessionQuotaExceededException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.OperationNotPermittedException))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.OperationNotPermittedException))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_OperationNotPermittedException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -608,7 +608,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_OperationNotPermittedException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.UnspecifiedCabinetIdException))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.UnspecifiedCabinetIdException))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_UnspecifiedCabinetIdException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -616,7 +616,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_UnspecifiedCabinetIdException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.InternalServerError))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.InternalServerError))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_InternalServerException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -624,7 +624,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_InternalServerException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.ServerBusy))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.ServerBusy))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_ServerBusyException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,
@@ -632,7 +632,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 hResult = Common.Constant.CLIENTERROR_HRESULT_INFOS[Common.Constant.Error_ServerBusyException];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hResult);
             }
-            else if (dwwfResoutErrorCode.Equals(Common.Constant.BadResponseError))
+            else if (dwwfResultErrorCode.Equals(Common.Constant.BadResponseError))
             {
                 logMessage = ErrorMessageCreator.GetClientLogCode("ParseLogDataFromWFS", Common.Constant.Error_BadResponseException);
                 Logger.Error(Logger.CreateLogMessage(checkInfo.cabinetId + "," + logMessage,

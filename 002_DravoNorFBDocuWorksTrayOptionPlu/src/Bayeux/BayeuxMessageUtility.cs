@@ -106,15 +106,15 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
         /// <returns>handshake message</returns>
         public static string CreateHandshakeRequest()
         {
-            // This depends on the order of Constant.BayuexMessage: index 0 is the handshake
+            // This depends on the order of Constant.BayeuxMessage: index 0 is the handshake
             // channel, 1 the version, 2 the minimum version and 3 the connection types. Reordering
             // that array changes every message built here.
             JSONDictionary json = new JSONDictionary()
             {
-                {  Constant.Channel,                Constant.BayuexMessage[0]},
-                {  Constant.Version,                Constant.BayuexMessage[1]},
-                {  Constant.MinimumVersion,         Constant.BayuexMessage[2]},
-                {  Constant.SupportedConnectionTypes,Constant.BayuexMessage[3]}
+                {  Constant.Channel,                Constant.BayeuxMessage[0]},
+                {  Constant.Version,                Constant.BayeuxMessage[1]},
+                {  Constant.MinimumVersion,         Constant.BayeuxMessage[2]},
+                {  Constant.SupportedConnectionTypes,Constant.BayeuxMessage[3]}
             };
 
             // The handshake carries no clientId, because the server assigns one in its reply.
@@ -135,9 +135,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
                 // Index 4 is the connect channel and index 3 the connection type.
                 JSONDictionary json = new JSONDictionary()
                 {
-                    {  Constant.Channel,        Constant.BayuexMessage[4]},
+                    {  Constant.Channel,        Constant.BayeuxMessage[4]},
                     {  Constant.ClientId,       bayeuxSession.ClientId},
-                    {  Constant.ConnectionType, Constant.BayuexMessage[3]}
+                    {  Constant.ConnectionType, Constant.BayeuxMessage[3]}
                 };
 
                 // The clientId is taken from the session as it is now, so a handshake must have
@@ -164,7 +164,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
                 // unchecked.
                 JSONDictionary json = new JSONDictionary()
                 {
-                     {  Constant.Channel,       Constant.BayuexMessage[5]},
+                     {  Constant.Channel,       Constant.BayeuxMessage[5]},
                      {  Constant.ClientId,      bayeuxSession.ClientId},
                      {  Constant.Subscription,  channel}
                 };
@@ -192,7 +192,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
                 // request.
                 JSONDictionary json = new JSONDictionary()
                 {
-                    {  Constant.Channel,        Constant.BayuexMessage[6]},
+                    {  Constant.Channel,        Constant.BayeuxMessage[6]},
                     {  Constant.ClientId,       bayeuxSession.ClientId},
                     {  Constant.Subscription,   channel}
                 };
@@ -218,7 +218,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
                 // session.
                 JSONDictionary json = new JSONDictionary()
                {
-                   {  Constant.Channel,  Constant.BayuexMessage[7]},
+                   {  Constant.Channel,  Constant.BayeuxMessage[7]},
                    {  Constant.ClientId, bayeuxSession.ClientId}
                };
 

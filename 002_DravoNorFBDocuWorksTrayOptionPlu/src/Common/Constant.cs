@@ -136,7 +136,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Co
         /// <summary>
         /// Bayuex message
         /// </summary>
-        public static readonly string[] BayuexMessage = new[]
+        public static readonly string[] BayeuxMessage = new[]
                 {
                     "/meta/handshake",
                     "1.0",
@@ -611,9 +611,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Co
         public const string Comma = ",";
 
         /// <summary>
-        /// Despite its name, this holds the double-quote character, not a colon.
+        /// Char form of DoubleQuotationMarks.
         /// </summary>
-        public const char Colons = '"';
+        public const char DoubleQuotationMarksLetter = '"';
 
         /// <summary>
         /// Polling notification dash
@@ -880,7 +880,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Co
         /// ArgumentException
         /// <para>invalid argument error occurs passing parameters</para>
         /// </summary>
-        public const int Error_AgumentException = 2;
+        public const int Error_ArgumentException = 2;
 
         /// <summary>
         /// InternetAccessException
@@ -963,7 +963,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Co
         /// <summary>
         /// GetLogDataByHttp
         /// </summary>
-        public const string GetLogDataByHttpMehodName = "GetLogDataByHttp";
+        public const string GetLogDataByHttpMethodName = "GetLogDataByHttp";
 
         /// <summary>
         /// GetLogDataFromWFS

@@ -309,15 +309,15 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Po
         /// <summary>
         /// send request to polling server.
         /// </summary>
-        /// <param name="requstData">request data.</param>
+        /// <param name="requestData">request data.</param>
         /// <param name="pollingAddress">polling address.</param>
         /// <param name="cookieContainer">cookie container.</param>
         /// <param name="statusCode">http status code.</param>
         /// <param name="pollingProxyInfo">proxy info.</param>
         /// <returns>request result.</returns>
-        private string SendRequest(string requstData, string pollingAddress, CookieContainer cookieContainer, out string statusCode, ProxyInfo pollingProxyInfo)
+        private string SendRequest(string requestData, string pollingAddress, CookieContainer cookieContainer, out string statusCode, ProxyInfo pollingProxyInfo)
         {            
-            byte[] bytes = new ASCIIEncoding().GetBytes(requstData);
+            byte[] bytes = new ASCIIEncoding().GetBytes(requestData);
             HttpWebRequest webRequest = null;
 
             // check if SSL communication
@@ -383,9 +383,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Po
                     }
                 }
 
-                Stream statement = webRequest.GetRequestStream();
-                statement.Write(bytes, 0, bytes.Length);
-                statement.Close();
+                Stream requestStream = webRequest.GetRequestStream();
+                requestStream.Write(bytes, 0, bytes.Length);
+                requestStream.Close();
                 webResponse = (HttpWebResponse)webRequest.GetResponse();
 
                 // In KB995766, HTTP status code for successful access is changed from 200 to 207.
