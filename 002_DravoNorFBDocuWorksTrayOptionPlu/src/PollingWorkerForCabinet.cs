@@ -210,7 +210,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         {
             errCode = Constant.BadResponseError;
             errMsg = string.Empty;
-            JSONDictionary jsonData = JSONDictionary.FromObject(msg) as JSONDictionary;
+            JSONDictionary jsonData = JSONDictionary.FromObject(msg);
             if (null != jsonData && jsonData.ContainsKey("error"))
             {
                 jsonData = JSONDictionary.FromObject(jsonData["error"].ToString());
@@ -362,7 +362,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             {
                 foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                 {
-                    string key = kvp.Key.ToString();
+                    string key = kvp.Key;
                     string[] keyParts = key.Split('@');
                     lstKey.Add(key.Substring(keyParts[0].Length + 1));
                 }
@@ -582,11 +582,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             if (message.Contains("accepted"))
             {
                 //get "result"
-                JSONDictionary jsonParse = new JSONDictionary();
-                jsonParse = JSONDictionary.FromObject(message) as JSONDictionary;
+                JSONDictionary jsonParse = JSONDictionary.FromObject(message);
                 string respondMsg = jsonParse["result"].ToString();
                 //get "accepted" and judge "accepted" or "mixedstatus"
-                jsonParse = JSONDictionary.FromObject(respondMsg) as JSONDictionary;
+                jsonParse = JSONDictionary.FromObject(respondMsg);
                 // These checks are substring tests on the raw result text. The order matters: a
                 // result holding several statuses raises the first one listed here.
                 if (respondMsg.Contains("not-supported"))
@@ -615,11 +614,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             else if (message.Contains("error"))
             {
                 //get "error"
-                JSONDictionary jsonParse = new JSONDictionary();
-                jsonParse = JSONDictionary.FromObject(message) as JSONDictionary;
+                JSONDictionary jsonParse = JSONDictionary.FromObject(message);
                 string httpStatusCode = string.Empty;
                 string strMsg = string.Empty;
-                jsonParse = JSONDictionary.FromObject(jsonParse["error"].ToString()) as JSONDictionary;
+                jsonParse = JSONDictionary.FromObject(jsonParse["error"].ToString());
                 httpStatusCode = jsonParse["code"].ToString();
                 strMsg = jsonParse["message"].ToString();
                 return httpStatusCode;
@@ -679,7 +677,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                         {
                             PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
-                            data.channel = kvp.Key.ToString();
+                            data.channel = kvp.Key;
                             data.statusCode = StatusCode.ERROR;
                             if (!errorChannel.Contains(data.channel))
                             {
@@ -695,7 +693,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     {
                         foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                         {
-                            string key = kvp.Key.ToString();
+                            string key = kvp.Key;
                             if (errorChannel.Contains(key))
                             {
                                 errorChannel.Remove(key);
@@ -830,7 +828,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                 {
                     PUSHNOTIFY_DATA data = new PUSHNOTIFY_DATA();
-                    data.channel = kvp.Key.ToString();
+                    data.channel = kvp.Key;
                     data.statusCode = StatusCode.ERROR;
                     data.data = errorCode.ToString();
                     dicPushNotifyEvent[data.channel].Invoke(ref data);
@@ -846,12 +844,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         private string ParsePollingDataForUnsubscribe(string message)
         {
             //get "error"
-            JSONDictionary jsonParse = new JSONDictionary();
+            JSONDictionary jsonParse;
             string errorCode = string.Empty;
             string strMsg = string.Empty;
                             
-            jsonParse = JSONDictionary.FromObject(message) as JSONDictionary;
-            jsonParse = JSONDictionary.FromObject(jsonParse["error"].ToString()) as JSONDictionary;
+            jsonParse = JSONDictionary.FromObject(message);
+            jsonParse = JSONDictionary.FromObject(jsonParse["error"].ToString());
             errorCode = jsonParse["code"].ToString();
             strMsg = jsonParse["message"].ToString();
 
@@ -871,12 +869,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             {
                 if (!hasInterval)
                 {
-                    pollingInterval = Convert.ToInt32(kvp.Value.ToString());
+                    pollingInterval = kvp.Value;
                     hasInterval = true;
                 }
                 else
                 {
-                    timeInterval = Convert.ToInt32(kvp.Value.ToString());
+                    timeInterval = kvp.Value;
                     if (timeInterval < pollingInterval)
                     {
                         pollingInterval = timeInterval;
@@ -898,12 +896,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             message = message.Replace("\"\"", "null").Replace("{}", "\"NoContent\"");
             if (message.Contains("result"))
             {
-                JSONDictionary jsonParse = new JSONDictionary();
-                jsonParse = JSONDictionary.FromObject(message) as JSONDictionary;
+                JSONDictionary jsonParse = JSONDictionary.FromObject(message);
                 string respondMsg = jsonParse["result"].ToString();
                 if (0 != string.Compare(respondMsg, "NoContent"))
                 {
-                    Dictionary<string, object> jsonParseGet = JSONDictionary.FromObject(respondMsg) as Dictionary<string, object>;
+                    Dictionary<string, object> jsonParseGet = JSONDictionary.FromObject(respondMsg);
                     // Each key is an encoded folder id. Each value is a dictionary whose entries
                     // carry update times.
                     foreach (KeyValuePair<string, object> dic in jsonParseGet)
@@ -913,7 +910,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         {
                             if (updateInfo != "NoContent")
                             {
-                                JSONDictionary jsonUpdateInfo = JSONDictionary.FromObject(updateInfo) as JSONDictionary;
+                                JSONDictionary jsonUpdateInfo = JSONDictionary.FromObject(updateInfo);
                                 if (Logger.IsDebugMode())
                                 {
                                     ArrayList arrayList = new ArrayList();
@@ -958,7 +955,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     strChannel.Append("/tray@");
                     strChannel.Append(cabinetId);
                     strChannel.Append('@');
-                    string channelEnd = ReplaceLetter(dic.Key.ToString());
+                    string channelEnd = ReplaceLetter(dic.Key);
                     strChannel.Append("vk:");
                     strChannel.Append(channelEnd);
                     string channel = strChannel.ToString();
@@ -978,7 +975,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                                     lstSubscriberTarget[i].UpdateTime = updateTime;
                                     foreach (KeyValuePair<string, PushNotifyEvent> kvp in dicPushNotifyEvent)
                                     {
-                                        string key = kvp.Key.ToString();
+                                        string key = kvp.Key;
                                         string plainChannel = channel.Replace("vk:", "");
                                         // Matches keys that end with the folder, with or without
                                         // the "vk:" prefix, so folder "1" does not match "12".

@@ -341,7 +341,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             // The input must be a JSON object with an "error" object that holds "code" and
             // "message". For the example in the summary, the method returns "-10000". A missing
             // key makes the indexer fail, and the exception reaches the caller.
-            JSONDictionary errorDic = new JSONDictionary();
+            JSONDictionary errorDic;
 
             string statusCode = string.Empty;
             string statusMessage = string.Empty;
@@ -428,9 +428,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                             string tmpPollingLoginUrl = string.Empty;
                             foreach(KeyValuePair<string, string> keyValuePair in dicCabinetLoginStatus)
                             {
-                                if(string.Compare(keyValuePair.Key.ToString(),cabinetId) == 0)
+                                if(string.Compare(keyValuePair.Key,cabinetId) == 0)
                                 {
-                                    tmpPollingLoginUrl = keyValuePair.Value.ToString();
+                                    tmpPollingLoginUrl = keyValuePair.Value;
                                     break;
                                 }
                             }
@@ -683,7 +683,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 /***** ポーリングエラーの規定外のエラーの場合は、「通信エラー」扱い処理 *****/
                 string logCode = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
                 string message = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
-                Logger.Error(message + "," + response.ToString() + "," + result.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                Logger.Error(message + "," + response + "," + result, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                 hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
             }
@@ -691,7 +691,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             {
                 string logCode = ErrorMessageCreator.GetClientLogCode("Subscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
                 string message = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
-                Logger.Error(message + "," + response.ToString() + "," + result.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                Logger.Error(message + "," + response + "," + result, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                 hRESULT = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                 throw new System.Runtime.InteropServices.COMException(string.Empty, hRESULT);
             }
@@ -930,9 +930,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             {
                 foreach(KeyValuePair<string, string> keyValuePair in dicCabinetLoginStatus)
                 {
-                    if(string.Compare(keyValuePair.Key.ToString(),cabinetId) == 0)
+                    if(string.Compare(keyValuePair.Key,cabinetId) == 0)
                     {
-                        url = keyValuePair.Value.ToString();
+                        url = keyValuePair.Value;
                         break;
                     }
                 }
@@ -1005,7 +1005,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     /***** ポーリングエラーの規定外のエラーの場合は、「通信エラー」扱い処理 *****/
                     string logCode = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
                     string logMessage = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
-                    Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                    Logger.Error(logMessage + "," + response + "," + logRequest, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                 }
@@ -1013,7 +1013,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 {
                     string logCode = ErrorMessageCreator.GetClientLogCode("Unsubscribe", (int)HResult_Client.COOPERATION_COMM_FAILED);
                     string logMessage = Logger.CreateLogMessage(cabinetId + "," + logCode, string.Empty, string.Empty, string.Empty);
-                    Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                    Logger.Error(logMessage + "," + response + "," + logRequest, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                     hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                     throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                 }
@@ -1038,8 +1038,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             {
                 foreach (KeyValuePair<string, string> keyValuePair in dicCabinetLoginStatus)
                 {
-                    tmpTable.Add(keyValuePair.Key.ToString(), keyValuePair.Value.ToString());
-                    tmpList.Add(keyValuePair.Key.ToString());
+                    tmpTable.Add(keyValuePair.Key, keyValuePair.Value);
+                    tmpList.Add(keyValuePair.Key);
                 }
             }
 
@@ -1051,7 +1051,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             {
                 PollingTarget tmpPollingTarget = new PollingTarget();
                 // Keyのみを回るように、Listからキーを取得する
-                string tmpKeyValue = tmpList[i].ToString();
+                string tmpKeyValue = tmpList[i];
                 pollingLoginUrl = tmpTable[tmpKeyValue].ToString();
                 if (Logger.IsDebugMode())
                 {
@@ -1124,7 +1124,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                         /***** ポーリングエラーの規定外のエラーの場合は、「通信エラー」扱い処理 *****/
                         string logCode = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.COOPERATION_COMM_FAILED);
                         string logMessage = Logger.CreateLogMessage(tmpKeyValue + "," + logCode, string.Empty, string.Empty, string.Empty);
-                        Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                        Logger.Error(logMessage + "," + response + "," + logRequest, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                         hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                         throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                     }
@@ -1132,7 +1132,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     {
                         string logCode = ErrorMessageCreator.GetClientLogCode("Close", (int)HResult_Client.COOPERATION_COMM_FAILED);
                         string logMessage = Logger.CreateLogMessage(tmpKeyValue + "," + logCode, string.Empty, string.Empty, string.Empty);
-                        Logger.Error(logMessage + "," + response.ToString() + "," + logRequest.ToString(), pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
+                        Logger.Error(logMessage + "," + response + "," + logRequest, pushNotifyLogInfo.logFlag, pushNotifyLogInfo.logPath);
                         hrCode = Constant.CLIENTERROR_HRESULT_INFOS[(int)HResult_Client.COOPERATION_COMM_FAILED];
                         throw new System.Runtime.InteropServices.COMException(string.Empty, hrCode);
                     }
@@ -1223,7 +1223,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         {
             // This has the same input rule as the login parser: an "error" object with "code" and
             // "message". A missing key throws to the caller.
-            JSONDictionary errorDic = new JSONDictionary();
+            JSONDictionary errorDic;
 
             string statusCode = string.Empty;
             string statusMessage = string.Empty;

@@ -39,7 +39,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// </summary>
         public string DoLogin(PushCheckInfo checkInfo, string pollingAddress, CookieContainer cookieContainer, out string statusCode, ProxyInfo proxyInfo, PushCommunicationOptions options)
         {
-            string responseData = string.Empty;
             try
             {
                 if (Logger.IsDebugMode())
@@ -48,8 +47,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                 }
 
                 // Create http request
-                string requestData = "";
-                requestData = CreateRequestDataForLogin(checkInfo);
+                string requestData = CreateRequestDataForLogin(checkInfo);
                 if (Logger.IsDebugMode())
                 {
                     // The debug log gets a masked copy of the request with userId and password
@@ -76,7 +74,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// </summary>
         public string DoLogout(string pollingAddress, CookieContainer cookieContainer, out string statusCode, ProxyInfo proxyInfo, PushCommunicationOptions options)
         {
-            string responseData = string.Empty;
             try
             {
                 if (Logger.IsDebugMode())
@@ -84,8 +81,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
                     Logger.Debug(Logger.CreateDebugMessage(string.Empty, Common.Constant.LogCode_Debug[23], "Begin", string.Empty), options.logPath);
                 }
                 // Create http request
-                string requestData = "";
-                requestData = CreateRequestDataForLogout();
+                string requestData = CreateRequestDataForLogout();
                 if (Logger.IsDebugMode())
                 {
                     Logger.Debug(Logger.CreateDebugMessage(string.Empty, Common.Constant.LogCode_Debug[23], "End", requestData), options.logPath);
@@ -105,7 +101,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// </summary>
         private string CreateRequestDataForLogin(PushCheckInfo checkInfo)
         {
-            string requestData = string.Empty;
             JSONDictionary jsonRequestObject = new JSONDictionary();
             JSONDictionary jsonCredentialsObject = new JSONDictionary();
 
@@ -123,9 +118,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             paramsObject.Add("credentials", jsonCredentialsObject);
 
             jsonRequestObject.Add("params", paramsObject);
-            requestData = jsonRequestObject.ToString();
-
-            return requestData;
+            return jsonRequestObject.ToString();
         }
 
         /// <summary>
@@ -134,7 +127,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         /// </summary>
         private string CreateDebugInfoForLogin()
         {
-            string requestData = string.Empty;
             JSONDictionary jsonRequestObject = new JSONDictionary();
             JSONDictionary jsonCredentialsObject = new JSONDictionary();
 
@@ -146,21 +138,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
             paramsObject.Add("credentials", jsonCredentialsObject);
 
             jsonRequestObject.Add("params", paramsObject);
-            requestData = jsonRequestObject.ToString();
-
-            return requestData;
+            return jsonRequestObject.ToString();
         }
 
         private string CreateRequestDataForLogout()
         {
-            string requestData = string.Empty;
             JSONDictionary jsonRequestObject = new JSONDictionary();
 
             jsonRequestObject.Add("method", "logout");
 
-            requestData = jsonRequestObject.ToString();
-
-            return requestData;
+            return jsonRequestObject.ToString();
         }
 
         ///<summary>
@@ -549,7 +536,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib
         public void ParseLogDataFromWFS(PushCheckInfo checkInfo, PushCommunicationOptions options, string message)
         {
 
-            JSONDictionary json = new JSONDictionary();
             JSONDictionary contentJson;
             JSONDictionary errorJson;
             string dwwfResultErrorCode = string.Empty;

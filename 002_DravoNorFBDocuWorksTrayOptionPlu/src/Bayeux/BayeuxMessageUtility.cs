@@ -24,17 +24,13 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
             string value = string.Empty;
 
             //转换成JSONCollection
-            var jsonCollection = new JSONCollection();
-            // A message is first read as a JSON array. The instance created on the line above is
-            // replaced here.
-            jsonCollection = JSONCollection.FromObject(message);
+            // A message is first read as a JSON array.
+            var jsonCollection = JSONCollection.FromObject(message);
             // A null result means the message is not an array, so it is retried as a single JSON
             // object.
             if (jsonCollection == null)
             {
-                // The instance created here is also replaced by the result of FromObject.
-                var jsonDict = new JSONDictionary();
-                jsonDict = JSONDictionary.FromObject(message);
+                var jsonDict = JSONDictionary.FromObject(message);
                 // If the message is neither an array nor an object, or the key is absent, the
                 // value stays empty.
                 if (jsonDict != null && jsonDict.ContainsKey(key))
