@@ -126,8 +126,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 						// An unknown data type returns a not-implemented HRESULT to the host
 						// instead of leaving the caller's buffer untouched without any signal.
 						default:
-							DWTOTray.ThrowExceptionForHResult(unchecked
-								((int)(DWTOError.DWTO_E_NOTIMPL)));
+							DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_NOTIMPL);
 							break;
 					}
 				}
@@ -156,8 +155,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 			// applied; an empty address maps to an invalid-argument error.
 			if (0 >= dstAddress.Length)
 			{
-				DWTOTray.ThrowExceptionForHResult(unchecked
-					((int)(DWTOError.DWTO_E_INVALIDARG)));
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 
 			lock (fileLock)
@@ -175,8 +173,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 		{
 			if (0 >= dstAddress.Length)
 			{
-				DWTOTray.ThrowExceptionForHResult(unchecked
-					((int)(DWTOError.DWTO_E_INVALIDARG)));
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 
 			lock (fileLock)

@@ -140,7 +140,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 											 MessageBoxDefaultButton.Button1, 0);
 						// The user has already been told, and the call ends here with no download
 						// and no lock taken.
-						nResult = unchecked((int)0x80070020); //Traysideにキャンセルと認識させる
+						nResult = DWTOError.DWTO_E_SHARING_VIOLATION; //Traysideにキャンセルと認識させる
 						return;
 					}
 					// ビューワ側からのパイプサーバーが生成されていない場合はチェックアウトしない
@@ -148,7 +148,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 					{
 						// The pipe is checked before locking. A missing pipe therefore never
 						// leaves a server lock that no monitor session would release.
-						nResult = unchecked((int)0x8000FFFF); // E_UNEXPECTED
+						nResult = DWTOError.DWTO_E_UNEXPECTED;
 						return;
 					}
 					//サーバ上のファイルをチェックアウトする
@@ -373,7 +373,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			if (NativeMethods.WriteFile(DWTOTray.PipeServer, ufferByteDataWrite, (uint)Marshal.SizeOf(pd), out nBytesWritten, System.IntPtr.Zero) == false)
 			{
 				// On a failed write the monitor receives nothing, and OpenFile unlocks the file.
-				return unchecked((int)0x8007001D);
+				return DWTOError.DWTO_E_WRITE_FAULT;
 			}
 
 			return 0;
@@ -472,7 +472,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			// failed check also blocks checkout.
 			hr = op.RunWithCallback(pCallback);
 			// 特定のエラーはTraysideに知らせる
-			if (hr == unchecked((int)0x80070041))
+			if (hr == DWTOError.DWTO_E_NETWORK_ACCESS_DENIED)
 			{
 				DWTOTray.ThrowExceptionForHResult(hr);
 			}
@@ -773,7 +773,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			if (handle == System.IntPtr.Zero)
 			{
 				// A zero handle is rejected before the try, so finally never deletes it.
-				DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070057)); // E_INVALIDARG
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 
 			try

@@ -105,7 +105,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 						{
 							// An object that is neither a tray nor IDWTOPersistData gives
 							// E_INVALIDARG.
-							DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070057)); // E_INVALIDARG
+							DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 						}
 					}
 
@@ -120,7 +120,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				}
 				catch
 				{
-					DWTOTray.ThrowExceptionForHResult(unchecked((int)0x8000FFFF)); // E_UNEXPECTED
+					DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_UNEXPECTED);
 				}
 			}
 		}
@@ -209,7 +209,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		{
 			if (pUtil == null)
 			{
-				DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070057)); // E_INVALIDARG
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 
 			try
@@ -218,22 +218,22 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				// InvalidCastException, which becomes E_INVALIDARG.
 				switch (nType)
 				{
-					case 1:			// ファイルオペレーションユーティリティセット
+					case (uint)DWTO_UTILTYPE.DWTO_UTIL_FILEOPERATION:			// ファイルオペレーションユーティリティセット
 						this.fileOperation = (IDWTOFileOperation)pUtil;
 						break;
 
-					case 2:			// トレイオプション情報ユーティリティセット
+					case (uint)DWTO_UTILTYPE.DWTO_UTIL_TRAYOPTIONINFO:			// トレイオプション情報ユーティリティセット
 						DWTOModuleCustom.SetTrayOptionInfo((IDWTOTrayOptionInfo)pUtil);
 						break;
 
 					default:
-						DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80004001)); // E_NOTIMPL
+						DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_NOTIMPL);
 						break;
 				}
 			}
 			catch (InvalidCastException)
 			{
-				DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070057)); // E_INVALIDARG
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 			catch (COMException)
 			{
@@ -278,7 +278,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		{
 			if (pData == null)
 			{
-				DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070057)); // E_INVALIDARG
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 
 			DWTOModuleCustom.SelectTray(hwndOwner, pData, out pAddress,this.fileOperation);
@@ -329,7 +329,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			// nInterval is unsigned, so this rejects only zero.
 			if (pListener == null || nInterval <= 0)
 			{
-				DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070057)); // E_INVALIDARG
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 			this.customModule.RegisterListener(pListener, nInterval);
 		}
@@ -342,7 +342,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		{
 			if (pListener == null)
 			{
-				DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070057)); // E_INVALIDARG
+				DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_INVALIDARG);
 			}
 			this.customModule.UnregisterListener(pListener);
 		}
@@ -409,7 +409,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				NativeMethods.CloseHandle(readyHandle);
 				if (waitResult != 0)
 				{
-					return unchecked((int)0x800705B4); // タイムアウト
+					return DWTOError.DWTO_E_TIMEOUT; // タイムアウト
 				}
 			}
 			catch (Exception ex)
@@ -460,7 +460,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 					// The pipe is closed on both paths, so a failed write does not leave the
 					// handle open.
 					DWTOTray.ClosePipeServer();
-					return unchecked((int)0x8007001D);
+					return DWTOError.DWTO_E_WRITE_FAULT;
 				}
 				DWTOTray.ClosePipeServer();
 			}

@@ -36,17 +36,17 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// HRESULT for a request type that is not implemented.
         /// </summary>
-        private const int HResultNotImplemented = unchecked((int)0x80004001);
+        private const int HResultNotImplemented = DWTOError.DWTO_E_NOTIMPL;
 
         /// <summary>
         /// HRESULT for an operation cancelled by the user.
         /// </summary>
-        private const int HResultCancelled = unchecked((int)0x800704C7);
+        private const int HResultCancelled = DWTOError.DWTO_E_CANCELED;
 
         /// <summary>
         /// HRESULT for an invalid operation.
         /// </summary>
-        private const int HResultInvalidOperation = unchecked((int)0x800710DD);
+        private const int HResultInvalidOperation = DWTOError.DWTO_E_INVALID_OPERATION;
 
         /// <summary>
         /// HRESULT for a request that cannot be accepted.
@@ -56,7 +56,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// HRESULT for an unexpected failure.
         /// </summary>
-        private const int HResultUnexpected = unchecked((int)0x8000FFFF);
+        private const int HResultUnexpected = DWTOError.DWTO_E_UNEXPECTED;
 
         /// <summary>
         /// Constructor to pass the object

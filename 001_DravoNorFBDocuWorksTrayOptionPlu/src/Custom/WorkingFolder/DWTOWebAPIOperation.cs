@@ -887,7 +887,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
                 // A QueryContinue result of 1 is treated as a cancel request. Cancel is requested
                 // again on every poll until the worker ends.
-                if (null != callBack && 1 == callBack.QueryContinue())
+                if (null != callBack && DWTOError.DWTO_S_FALSE == callBack.QueryContinue())
                 {
                     CancelSoap();
                 }
@@ -902,7 +902,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     // then returns the timeout, as the worker reports it when it ends.
                     lock (resultLock)
                     {
-                        result = unchecked((int)0x800705B4);
+                        result = DWTOError.DWTO_E_TIMEOUT;
                     }
                     return;
                 }
@@ -981,9 +981,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             }
             // OK, 0x800704C7 (also what a cancelled sign-in dialog returns) and 0x80082011 are
             // never shown. Codes without a message are also silent.
-            if (result == (int)DWTOError.DWTO_S_OK ||
-                result == unchecked((int)0x800704C7) ||
-                result == unchecked((int)0x80082011))
+            if (result == DWTOError.DWTO_S_OK ||
+                result == DWTOError.DWTO_E_CANCELED ||
+                result == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
             {
                 return;
             }
@@ -1003,9 +1003,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         {
             switch (hResult)
             {
-                case unchecked((int)0x80070041):
+                case DWTOError.DWTO_E_NETWORK_ACCESS_DENIED:
                     return DWTOWFResource.ErrorConnectFail;
-                case unchecked((int)0x800705B4):
+                case DWTOError.DWTO_E_TIMEOUT:
                     return DWTOWFResource.ErrorConnectTimeOut;
                 default:
                     return string.Empty;
@@ -1017,7 +1017,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         private void SubTreadProc()
         {
             // Reset first, so a reused instance does not report the previous run's code.
-            this.result = (int)DWTOError.DWTO_S_OK;
+            this.result = DWTOError.DWTO_S_OK;
             try
             {
                 // The worker thread does not inherit the plugin language, so resource strings and
@@ -1041,9 +1041,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 {
                     // Keeps 0x800705B4 or 0x800704C7 if one was already recorded. Any other abort
                     // is reported as 0x8000FFFF.
-                    if (result != unchecked((int)0x800705B4) && result != unchecked((int)0x800704C7))
+                    if (result != DWTOError.DWTO_E_TIMEOUT && result != DWTOError.DWTO_E_CANCELED)
                     {
-                        result = unchecked((int)0x8000FFFF);
+                        result = DWTOError.DWTO_E_UNEXPECTED;
                     }
                 }
             }
@@ -1052,20 +1052,20 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // COMException and ThreadAbortException both derive from SystemException. Their
                 // catch blocks must stay above this one, or this branch would take them and their
                 // codes would be lost.
-                result = unchecked((int)0x8000FFFF);
+                result = DWTOError.DWTO_E_UNEXPECTED;
 
                 // Only 0x80070070 is kept from a system exception. Every other system exception is
                 // reported as 0x8000FFFF.
-                if ((int)ex.GetType().GetField("_HResult", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ex) == unchecked((int)0x80070070))
+                if ((int)ex.GetType().GetField("_HResult", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ex) == DWTOError.DWTO_E_DISK_FULL)
                 {
-                    result = unchecked((int)0x80070070);
+                    result = DWTOError.DWTO_E_DISK_FULL;
                 }
             }
             catch (Exception)
             {
                 lock (resultLock)
                 {
-                    result = unchecked((int)0x8000FFFF);
+                    result = DWTOError.DWTO_E_UNEXPECTED;
                 }
             }
             finally
@@ -1074,7 +1074,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // which GetErrorForHResult maps to the connect-timeout message.
                 if (IsTimeOut)
                 {
-                    result = unchecked((int)0x800705B4);
+                    result = DWTOError.DWTO_E_TIMEOUT;
                 }
             }
 
@@ -1105,11 +1105,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             if (operation.GetType() == typeof(DWTOWebAPIOperation_GetCabinetList))
             {
                 int result = GetCabinetListWithAuth(operation, hwndOwner);
-                if (result != (int)DWTOError.DWTO_S_OK)
+                if (result != DWTOError.DWTO_S_OK)
                     return result;
 
                 SetAuthInfoForRegister(DWTOWebAPIOperation.AuthInfo);
-                return (int)DWTOError.DWTO_S_OK;
+                return DWTOError.DWTO_S_OK;
             }
             else
             {
@@ -1121,14 +1121,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                         // 0x80082011 sends the caller back through sign-in and then into the
                         // operation again. The loop ends only on another result, a cancelled
                         // dialog or a failed sign-in.
-                        if (result != unchecked((int)0x80082011))
+                        if (result != DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                             return result;
                     }
 
                     // This is reached both when the cabinet is not yet signed in and after a
                     // 0x80082011 result.
                     int ret = RecordTrueAuthencation(hwndOwner, operation.UrlInfo);
-                    if (ret != (int)DWTOError.DWTO_S_OK)
+                    if (ret != DWTOError.DWTO_S_OK)
                         return ret;
 
                     DWTOWebAPIOperation.SetAuthInfoForRegister(DWTOWebAPIOperation.AuthInfo);
@@ -1138,7 +1138,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     if (operation.GetType() == typeof(DWTOWebAPIOperation_Login))
                         break;
                 }
-                return (int)DWTOError.DWTO_S_OK;
+                return DWTOError.DWTO_S_OK;
             }
         }
         /// <summary>
@@ -1158,13 +1158,13 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 {
                     int ret = DWTOWebAPIOperation.GetUserInfo(hwndOwner);
 
-                    if (ret != (int)DWTOError.DWTO_S_OK)
+                    if (ret != DWTOError.DWTO_S_OK)
                         return ret;
                 }
 
                 result = operation.Run();
 
-                if (result == (int)DWTOError.DWTO_S_OK || result == unchecked((int)0x800704C7))
+                if (result == DWTOError.DWTO_S_OK || result == DWTOError.DWTO_E_CANCELED)
                 {
                     break;
                 }
@@ -1179,7 +1179,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 IsHideAuthenticationForm = false;
             }
 
-            if (result == unchecked((int)0x800704C7))
+            if (result == DWTOError.DWTO_E_CANCELED)
             {
                 // A cancel during the operation keeps the password only when it was trusted or
                 // saved.
@@ -1213,14 +1213,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 if (!UserIsCredible && !IsHideAuthenticationForm)
                 {
                     int ret = GetUserInfo(hwndOwner);
-                    if (ret != (int)DWTOError.DWTO_S_OK)
+                    if (ret != DWTOError.DWTO_S_OK)
                         return ret;
                 }
                 DWTOWebAPIOperation_Login login = new DWTOWebAPIOperation_Login(info);
 
                 result = login.Run();
 
-                if (result == (int)DWTOError.DWTO_S_OK || result == unchecked((int)0x800704C7))
+                if (result == DWTOError.DWTO_S_OK || result == DWTOError.DWTO_E_CANCELED)
                 {
                     break;
                 }
@@ -1233,7 +1233,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 IsHideAuthenticationForm = false;
             }
 
-            if (result == unchecked((int)0x800704C7))
+            if (result == DWTOError.DWTO_E_CANCELED)
             {
                 if (!UserIsCredible && !SavePasswordFlag)
                 {
@@ -1267,14 +1267,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 if (!IsHideAuthenticationForm)
                 {
                     int ret = DWTOWebAPIOperation.GetUserInfo(hwndOwner);
-                    if (ret != (int)DWTOError.DWTO_S_OK)
+                    if (ret != DWTOError.DWTO_S_OK)
                         return ret;
                 }
             }
 
             // Zero when the cabinet is already signed in. Credentials are then saved again below
             // without a new sign-in.
-            result = 0;
+            result = DWTOError.DWTO_S_OK;
 
             if (!LoginedCabinetList.Contains(info.CabinetID))
             {
@@ -1282,7 +1282,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 result = login.RunWithCallback((IDWTOCallback)pCallback);
             }
 
-            if (result != 0 && result != unchecked((int)0x800704C7))
+            if (result != DWTOError.DWTO_S_OK && result != DWTOError.DWTO_E_CANCELED)
             {
                 UserIsCredible = false;
                 if (!SavePasswordFlag)
@@ -1299,7 +1299,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             }
 
 
-            if (result == unchecked((int)0x800704C7))
+            if (result == DWTOError.DWTO_E_CANCELED)
             {
                 if (!UserIsCredible && !SavePasswordFlag)
                 {
@@ -1313,7 +1313,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             UserIsCredible = true;
             IsHideAuthenticationForm = SavePasswordFlag;
             // Only a plain success writes credentials. 0x800704C7 has already returned above.
-            if (result == 0)
+            if (result == DWTOError.DWTO_S_OK)
             {
                 SetAuthInfoForRegister(AuthInfo);
             }
@@ -1348,7 +1348,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     // treat as a cancel and stop on.
                     if (authenForm.ShowDialog(new NativeWindow(hwndOwner)) != DialogResult.OK)
                     {
-                        return unchecked((int)0x800704C7);
+                        return DWTOError.DWTO_E_CANCELED;
                     }
                     AuthInfo = authenForm.AuthInfo;
                     // This setter writes to HKCU immediately.
@@ -1360,9 +1360,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             catch (Exception)
             {
                 // A failure creating or showing the form becomes 0x8000FFFF.
-                return unchecked((int)0x8000FFFF);
+                return DWTOError.DWTO_E_UNEXPECTED;
             }
-            return (int)DWTOError.DWTO_S_OK;
+            return DWTOError.DWTO_S_OK;
         }
 
 

@@ -70,7 +70,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             catch (COMException ex)
             {
                 // ログインタイムオーバーの場合
-                if (ex.ErrorCode == unchecked(( int)0x80082011))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // リトール
                     WebapiServer.Login(CheckInfo, WebapiOptions);
@@ -112,27 +112,27 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
             // エラー コードの取得
             // 指定されたフォルダが既に存在する場合
-            if (hResult == -2147024816 || hResult == -2146951127)
+            if (hResult == DWTOError.DWTO_E_FILE_EXISTS || hResult == DWTOError.DWTO_WEBAPI_ERRCOD_EXIST)
             {
                 // Both codes mean the name is already taken in the target folder.
                 return DWTOWFResource.ErrorFolderNameIsDuplicated;
             }
             // フォルダ名が規定に達していない場合
-            else if (hResult == -2147024785 || hResult == -2147090428)
+            else if (hResult == DWTOError.DWTO_E_BUFFER_OVERFLOW || hResult == DWTOError.DWTO_E_NAME_FORMAT)
             {
                 return DWTOWFResource.ErrorFolderNameCanNotBeUsed;
             }
             // サーバーがビジーの場合
-            else if (hResult == -2146951146)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_SERVER_BUSY)
             {
                 return DWTOWFResource.ErrorServerBusy;
             }
-            else if (hResult == -2146951134)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_GUARDED_LIMIT)
             {
                 return DWTOWFResource.ErrorGuardedLimitEndUsing;
             }
             // ドロワーが不明の場合
-            else if (hResult == -2146951167)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_URL)
             {
                 // This uses the expansion error text rather than a create-folder text, with the
                 // hResult included.
@@ -140,22 +140,22 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     DWTOWFResource.ErrorFolderExpandedIsUnexpected, hResult);
             }
             // キャビネット開けない場合
-            else if (hResult == -2146951166)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_NO_CABINET)
             {
                 return DWTOWFResource.ErrorNoUseableCabinet;
             }
             // ドロワーを使用できない場合
-            else if (hResult == -2146951149)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_NO_PERMISSION)
             {
                 return DWTOWFResource.ErrorLoginNotAccess;
             }
             // 保存されたファイルが多すぎる場合
-            else if (hResult == -2146951130)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_MAX_PARENT)
             {
                 return DWTOWFResource.ErrorTooManyStoredFiles;
             }
 
-            else if (hResult == -2146951099)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_NEED_EFSM_CONTRACT)
             {
                 return DWTOWFResource.ErrorNeedEfsmContract;
             }

@@ -47,14 +47,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 else
                 {
                     //他人にロックされている場合は戻り地-2147024864
-                    DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070020));
+                    DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_SHARING_VIOLATION);
                 }
             }
             catch (System.Runtime.InteropServices.COMException ex)
             {
                 // After a lost session, log in once and check again; a second failure is not
                 // caught here.
-                if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // ログイン
                     WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);
@@ -68,7 +68,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     else
                     {
                         //他人にロックされている場合は戻り地-2147024864
-                        DWTOTray.ThrowExceptionForHResult(unchecked((int)0x80070020));
+                        DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_SHARING_VIOLATION);
                     }
                 }
                 else

@@ -41,7 +41,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 // Null and empty are both treated as failures, so callers never receive an empty
                 // cabinet array.
-                DWTOTray.ThrowExceptionForHResult(-2147024664);
+                DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_NO_DATA);
             }
 
             // キャビネットTreeNodeに変換を行います。
@@ -91,18 +91,18 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
             // エラー コードの取得
             // 認証情報が不正な場合
-            if (hResult == -2147023570 || hResult == -2147090425)
+            if (hResult == DWTOError.DWTO_E_LOGON_FAILURE || hResult == DWTOError.DWTO_E_JSON_RESULT_AUTH)
             {
                 // This list of credential codes differs from the one in the login operation.
                 return DWTOWFResource.ErrorLoginUnfairUser;
             }
             // キャビネット リストなしの場合
-            else if (hResult == -2147024893)
+            else if (hResult == DWTOError.DWTO_E_PATH_NOT_FOUND)
             {
                 return DWTOWFResource.ErrorNoUseableCabinet;
             }
             // サーバーがビジーの場合
-            else if (hResult == -2146951146)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_SERVER_BUSY)
             {
                 return DWTOWFResource.ErrorServerBusy;
             }

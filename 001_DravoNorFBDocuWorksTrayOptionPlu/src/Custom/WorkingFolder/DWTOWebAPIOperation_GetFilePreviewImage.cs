@@ -77,7 +77,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             }
             catch (COMException ex)
             {
-                if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // ログイン
                     DWTOWebAPIOperation.WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);

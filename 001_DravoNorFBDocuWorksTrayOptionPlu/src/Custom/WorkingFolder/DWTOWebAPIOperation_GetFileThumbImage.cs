@@ -68,7 +68,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                      NoPageFileList.Remove(this.fileID);
                      // Thrown inside the try, this COMException falls to the mapping branch below
                      // unless it equals the logon code.
-                     DWTOTray.ThrowExceptionForHResult((unchecked((int)0x800700E8)));
+                     DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_NO_DATA);
                  }
                 // サムネイル取得
                 DWTOWebAPIOperation.WebapiServer.GetThumbnail(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions, this.fileID, DWTOWebAPIOperation_GetFileThumbImage.ImageType.Fixed, out this.ddbHandle);
@@ -77,7 +77,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 // After a lost session, log in once and retry; a second failure is not caught
                 // here.
-                if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // ログイン
                     DWTOWebAPIOperation.WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);

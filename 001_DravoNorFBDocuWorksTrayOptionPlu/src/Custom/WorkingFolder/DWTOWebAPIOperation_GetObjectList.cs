@@ -75,7 +75,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             catch (COMException ex)
             {
                 // ログインタイムオーバーの場合
-                if (ex.ErrorCode == unchecked((int)0x80082011))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // リトール
                     WebapiServer.Login(CheckInfo, WebapiOptions);
@@ -214,12 +214,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
             // エラー コードの取得
             // 認証情報が不正な場合
-            if (hResult == -2147023570 || hResult == -2147090425)
+            if (hResult == DWTOError.DWTO_E_LOGON_FAILURE || hResult == DWTOError.DWTO_E_JSON_RESULT_AUTH)
             {
                 return DWTOWFResource.ErrorLoginUnfairUser;
             }
             // サーバーがビジーの場合
-            else if (hResult == -2146951146)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_SERVER_BUSY)
             {
                 return DWTOWFResource.ErrorServerBusy;
             }

@@ -216,7 +216,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             catch (COMException ex)
             {
                 // ログインタイムオーバーの場合
-                if (ex.ErrorCode == unchecked(( int)0x80082011))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // リトール
                     WebapiServer.Login(CheckInfo, WebapiOptions);

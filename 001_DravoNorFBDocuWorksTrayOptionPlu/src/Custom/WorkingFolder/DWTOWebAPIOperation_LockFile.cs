@@ -42,7 +42,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 // After a lost session, log in once and lock again; a second failure is not caught
                 // here.
-                if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // ログイン
                     WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);

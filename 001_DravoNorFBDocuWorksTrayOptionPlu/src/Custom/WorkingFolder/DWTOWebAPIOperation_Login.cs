@@ -47,36 +47,36 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
             // エラー コードの取得
             // 認証情報が不正な場合
-            if (hResult == -2147023570 || hResult == -2146951145 || hResult == -2146951144)
+            if (hResult == DWTOError.DWTO_E_LOGON_FAILURE || hResult == DWTOError.DWTO_WEBAPI_ERRCOD_USER_ATH || hResult == DWTOError.DWTO_WEBAPI_ERRCOD_CLIENT_ATH)
             {
                 // Three different codes all mean rejected credentials here, so they share one
                 // message.
                 return DWTOWFResource.ErrorLoginUnfairUser;
             }
             // ログインできない場合
-            else if (hResult == -2147024831 || hResult == -2146951149)
+            else if (hResult == DWTOError.DWTO_E_NETWORK_ACCESS_DENIED || hResult == DWTOError.DWTO_WEBAPI_ERRCOD_NO_PERMISSION)
             {
                 return DWTOWFResource.ErrorLoginNotAccess;
             }
             // サーバーがビジーの場合
-            else if (hResult == -2146951146)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_SERVER_BUSY)
             {
                 return DWTOWFResource.ErrorServerBusy;
             }
             // ライセンス超過
-            else if (hResult == -2146951143)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_MAX_SESSION)
             {
                 return DWTOWFResource.ErrorServerNumExceeded;
             }
             // キャビネットが存在しない場合
-            else if (hResult == -2147024893 || hResult == -2146951166 || hResult == -2146951136)
+            else if (hResult == DWTOError.DWTO_E_PATH_NOT_FOUND || hResult == DWTOError.DWTO_WEBAPI_ERRCOD_NO_CABINET || hResult == DWTOError.DWTO_WEBAPI_ERRCOD_UNREG_USER)
             {
                 // A missing cabinet and an unopenable cabinet are both reported to the user as no
                 // usable cabinet.
                 return DWTOWFResource.ErrorNoUseableCabinet;
             }
             // キャビネットが不明なエラー場合
-            else if (hResult == -2146951167)
+            else if (hResult == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_URL)
             {
                 // The hResult is formatted into the message so the unknown cabinet error can still
                 // be traced.
@@ -84,7 +84,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     DWTOWFResource.ErrorFolderExpandedIsUnexpected, hResult);
             }
             // サーバーとの接続に失敗した場合
-            else if (hResult == -2147024891)
+            else if (hResult == DWTOError.DWTO_E_ACCESSDENIED)
             {
                 return DWTOWFResource.ErrorConnectFail;
             }

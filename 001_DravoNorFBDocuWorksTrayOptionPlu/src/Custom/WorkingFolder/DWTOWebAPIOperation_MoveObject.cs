@@ -141,7 +141,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 // After a lost session, log in once and repeat the move and the property read; a
                 // second failure is not caught here.
-                if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // ログイン
                     DWTOWebAPIOperation.WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);
@@ -185,7 +185,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 {
                     //変換したエラーコードがERROR_INVALID_PARAMETERの場合は、
                     //移動もとまたは移動先のファイルボックスが eFmpPublicDrawer かどうかを判定して、変換したエラーコードを設定する。
-                    if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_NO_OBJ))
+                    if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_NO_OBJ)
                     {
                         string[] key = this.dstFolderId.Split(":".ToCharArray());
 
@@ -211,7 +211,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                             }
                             // Both folders in the same public drawer, or a source outside one, are
                             // reported as an overlap error.
-                            DWTOTray.ThrowExceptionForHResult(DWTOTray.GetSysErrCode(DWTOTray.DWTOEXT_WEBAPITYPE.DWTOEXT_WEBAPITYPE_MOVE, unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_EXIST)));
+                            DWTOTray.ThrowExceptionForHResult(DWTOTray.GetSysErrCode(DWTOTray.DWTOEXT_WEBAPITYPE.DWTOEXT_WEBAPITYPE_MOVE, DWTOError.DWTO_WEBAPI_ERRCOD_EXIST));
                         }
                     }
                     // Reached when the destination is not in a public drawer, or when the error is

@@ -157,7 +157,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             // service's own size error rather than being mapped to ERROR_DISK_FULL below.
             if ( fileInfo.Length > this.MaxSizeOfFile )
             {
-                DWTOTray.ThrowExceptionForHResult( unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_FILESIZE_LIMIT) );
+                DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_WEBAPI_ERRCOD_FILESIZE_LIMIT);
             }
             try
             {
@@ -201,7 +201,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 // After a lost session, log in once and repeat the whole upload; a second failure
                 // is not caught here.
-                if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION))
+                if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_INVALID_SESSION)
                 {
                     // ログイン
                     DWTOWebAPIOperation.WebapiServer.Login(this.CheckInfo, DWTOWebAPIOperation.WebapiOptions);
@@ -235,10 +235,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                         DWTOWebAPIOperation.HasMoveFileList.Add(remotePath);
                     }
                 }
-                else if (ex.ErrorCode == unchecked((int)DWTOError.DWTO_WEBAPI_ERRCOD_FILESIZE_LIMIT))
+                else if (ex.ErrorCode == DWTOError.DWTO_WEBAPI_ERRCOD_FILESIZE_LIMIT)
                 {
                     // The service's size error is reported to the caller as ERROR_DISK_FULL.
-                    DWTOTray.ThrowExceptionForHResult(-2147024784); //ERROR_DISK_FULL;
+                    DWTOTray.ThrowExceptionForHResult(DWTOError.DWTO_E_DISK_FULL);
                 }
                 else
                 {

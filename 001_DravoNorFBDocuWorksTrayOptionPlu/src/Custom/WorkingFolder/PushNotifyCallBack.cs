@@ -13,7 +13,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// Status code of a successful push message.
         /// </summary>
-        private const StatusCode StatusCodeOk = (StatusCode)3;
+        private const StatusCode StatusCodeOk = StatusCode.SUCCESS;
 
         /// <summary>
         /// Window message posted to the tray when its folder was updated.

@@ -17,7 +17,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
         /// <summary>
         /// ユーザがログインをキャンセルしたときの結果コードです。
         /// </summary>
-        private const int LoginUserCancelError = -2147023673;
+        private const int LoginUserCancelError = DWTOError.DWTO_E_CANCELED;
 
         /// <summary>
         /// オブジェクト一覧の取得が許可されなかったときの結果コードです。
