@@ -396,8 +396,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 			// running in this session; a read-only open never starts it.
 			if (blnIsCheckOut && !IsFileMonitorStarted()) //チェック・アウトしているその時点でモニター未起動であればモニタープロセス起動
 			{
-				int intExitcode = DWTOModule.StartMonitor(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location.ToString()) + @"\dwtofilemonitorwf.exe");
-				if (intExitcode != 0)
+				int startResult = DWTOModule.StartMonitor(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location.ToString()) + @"\dwtofilemonitorwf.exe");
+				if (startResult != 0)
 				{
 					DWTORtlAwareMessageBox.Show(
 						DWTOWFResource.ErrorStartMonitor,

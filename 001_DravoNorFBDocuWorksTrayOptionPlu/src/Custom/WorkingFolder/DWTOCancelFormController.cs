@@ -32,7 +32,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         private bool closeRequested;
 
         /// <summary>The monitor time for determine of changing cancel form to model dialog.</summary>
-        private const int CancelFormChange2ModelMonitorTime = 100;
+        private const int CancelFormChange2ModalMonitorTime = 100;
 
         /// <summary>The flag of cancel form will show.</summary>
         private Boolean cancelFormWillShow;
@@ -104,7 +104,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 while (!this.form.Modal && this.thread.IsAlive)
                 {
                     // Wait until the form is changed from non modal to modal.
-                    Thread.Sleep(CancelFormChange2ModelMonitorTime);
+                    Thread.Sleep(CancelFormChange2ModalMonitorTime);
                 }
                 if (this.form.Modal)
                 {

@@ -56,12 +56,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				// The destination is first made unique through the tray callback, so the pull
 				// writes to a name that does not collide with an existing entry.
 				string strNewPath = GetUniqName(dstAddress, fileOperation);
-				uint nBranchNo = 0;
-				string strBranchName = string.Empty;
-				fileOperation.GetBranchNumber(out nBranchNo, out strBranchName);
+				uint branchDigits = 0;
+				string branchSeparator = string.Empty;
+				fileOperation.GetBranchNumber(out branchDigits, out branchSeparator);
 				// The only difference from Duplicate is the last argument, true here and false
 				// there.
-				var pullFile = new DWTOWebAPIOperation_PullFile(UrlInfo, strNewPath, fileID, strBranchName, nBranchNo, true);
+				var pullFile = new DWTOWebAPIOperation_PullFile(UrlInfo, strNewPath, fileID, branchSeparator, branchDigits, true);
 				DWTOTray.ThrowExceptionForHResult(pullFile.RunWithCallback((IDWTOCallback)pCallback));
 				// The folder comes from the unique path and the file name from
 				// pullFile.NewFileName, not from strNewPath. For example, "C:\t\a (2).xdw" with
@@ -89,11 +89,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			{
 				GC.Collect();
 				string strNewPath = GetUniqName(dstAddress, fileOperation);
-				uint nBranchNo = 0;
-				string strBranchName = string.Empty;
-				fileOperation.GetBranchNumber(out nBranchNo, out strBranchName);
+				uint branchDigits = 0;
+				string branchSeparator = string.Empty;
+				fileOperation.GetBranchNumber(out branchDigits, out branchSeparator);
 				// Same as Move except that the last argument is false.
-				var pullFile = new DWTOWebAPIOperation_PullFile(UrlInfo, strNewPath, fileID, strBranchName, nBranchNo, false);
+				var pullFile = new DWTOWebAPIOperation_PullFile(UrlInfo, strNewPath, fileID, branchSeparator, branchDigits, false);
 				DWTOTray.ThrowExceptionForHResult(pullFile.RunWithCallback((IDWTOCallback)pCallback));
 				resAddress = GetFolderPath(strNewPath) + pullFile.NewFileName;
 			}
@@ -152,8 +152,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 						return;
 					}
 					//サーバ上のファイルをチェックアウトする
-					var checkoud_onlysign = new DWTOWebAPIOperation_LockFile(UrlInfo, fileID);
-					nResult = checkoud_onlysign.RunWithCallback((IDWTOCallback)pCallback);
+					var lockOperation = new DWTOWebAPIOperation_LockFile(UrlInfo, fileID);
+					nResult = lockOperation.RunWithCallback((IDWTOCallback)pCallback);
 					if (nResult == 0)
 					{
 						bLockState = true;
@@ -174,12 +174,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				// This throws for a name that resolves outside the folder; the catch turns that
 				// into an HRESULT.
 				string strLocalPath = GetLocalFilePath(strLocalFolderPath, fileData.name);
-				uint nBranchNo = 0;
-				string strBranchName = string.Empty;
-				tray.FileOperation.GetBranchNumber(out nBranchNo, out strBranchName);
+				uint branchDigits = 0;
+				string branchSeparator = string.Empty;
+				tray.FileOperation.GetBranchNumber(out branchDigits, out branchSeparator);
 
 				//ダウンロード
-				var pull = new DWTOWebAPIOperation_PullFile(UrlInfo, strLocalPath, fileID, strBranchName, nBranchNo, false);
+				var pull = new DWTOWebAPIOperation_PullFile(UrlInfo, strLocalPath, fileID, branchSeparator, branchDigits, false);
 				nResult = pull.RunWithCallback((IDWTOCallback)pCallback);
 				// A failed download after checkout releases the lock at once. This Run is not
 				// wrapped, so if it throws, the catch attempts the unlock again through
@@ -228,7 +228,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 				if (checkout)
 				{
 					//pipeに開いたファイルの情報を渡す
-					nResult = this.SentPipeDataToMonitor(fileData, strLocalPath, pid);
+					nResult = this.SendPipeDataToMonitor(fileData, strLocalPath, pid);
 				}
 				if (nResult != 0)
 				{
@@ -278,15 +278,15 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		}
 		#endregion
 
-		#region SentPipeDataToMonitor
+		#region SendPipeDataToMonitor
 		/// <summary>
-		/// SentPipeDataToMonitor
+		/// SendPipeDataToMonitor
 		/// </summary>
 		/// <param name="fileData">FILEDATA構造体の参照</param>
-		/// <param name="strDocID">ローカルファイルのパス</param>
+		/// <param name="localFilePath">ローカルファイルのパス</param>
 		/// <param name="nPid">プロセスＩＤ</param>
 		/// <returns>戻り値</returns>
-		private int SentPipeDataToMonitor(DWTOEXT_FILEDATA fileData, string strDocID, int nPid)
+		private int SendPipeDataToMonitor(DWTOEXT_FILEDATA fileData, string localFilePath, int nPid)
 		{
 			PIPEDATA pd = new PIPEDATA();
 			// The same marshalled size goes into uSize and into the WriteFile byte count, so both
@@ -317,7 +317,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			pd.cabinetName = strCabinetName;
 
 			// ローカルファイル名（フルパス）
-			pd.localFile = strDocID;
+			pd.localFile = localFilePath;
 
 			// 編集するファイルのオブジェクトID
 			pd.objectId = fileData.id;
@@ -357,20 +357,20 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			int sizeData = Marshal.SizeOf(pd);
 
 			//アンマネージド領域によるメモリを確保する
-			IntPtr bufferWithoutStructurePointDataWrite = Marshal.AllocHGlobal(sizeData);
+			IntPtr unmanagedBuffer = Marshal.AllocHGlobal(sizeData);
 
 			//構造体の初期化を行う領域を作る
-			Marshal.StructureToPtr(pd, bufferWithoutStructurePointDataWrite, false);
+			Marshal.StructureToPtr(pd, unmanagedBuffer, false);
 
 			//送信するデータ領域を作る
-			byte[] ufferByteDataWrite = new byte[sizeData];
+			byte[] pipeBytes = new byte[sizeData];
 
 			//アンマネージド領域の構造体を領域に書き込む
-			Marshal.Copy(bufferWithoutStructurePointDataWrite, ufferByteDataWrite, 0, ufferByteDataWrite.Length);
-			Marshal.FreeHGlobal(bufferWithoutStructurePointDataWrite);
+			Marshal.Copy(unmanagedBuffer, pipeBytes, 0, pipeBytes.Length);
+			Marshal.FreeHGlobal(unmanagedBuffer);
 
 			//Monitorへpipeを経由して情報を書きこむ
-			if (NativeMethods.WriteFile(DWTOTray.PipeServer, ufferByteDataWrite, (uint)Marshal.SizeOf(pd), out nBytesWritten, System.IntPtr.Zero) == false)
+			if (NativeMethods.WriteFile(DWTOTray.PipeServer, pipeBytes, (uint)Marshal.SizeOf(pd), out nBytesWritten, System.IntPtr.Zero) == false)
 			{
 				// On a failed write the monitor receives nothing, and OpenFile unlocks the file.
 				return DWTOError.DWTO_E_WRITE_FAULT;
@@ -637,7 +637,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		/// サムネイル画像ファイルの名前の書式
 		/// </summary>
-		private const string ThumbImageFileNameTemplete = "{0}_{1}_{2}.png";
+		private const string ThumbImageFileNameTemplate = "{0}_{1}_{2}.png";
 
 		/// <summary>
 		/// ファイル名に使用できないため置き換えられる文字
@@ -703,7 +703,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		{
 			// キャッシュファイル名を取得
 			string fileName = string.Format(
-										ThumbImageFileNameTemplete,
+										ThumbImageFileNameTemplate,
 										cabinetID,
 										fileData.id,
 										ConvertFileTimeToString(fileData.tmLastWrite));
@@ -871,7 +871,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <returns>キャッシュのファイルパス</returns>
 		private static string GetFilePath(string cabinetID, DWTOEXT_FILEDATA fileData)
 		{
-			string filePath = string.Format(ThumbImageFileNameTemplete, cabinetID, fileData.id, ConvertFileTimeToString(fileData.tmLastWrite));
+			string filePath = string.Format(ThumbImageFileNameTemplate, cabinetID, fileData.id, ConvertFileTimeToString(fileData.tmLastWrite));
 			// ':' becomes '-' in the whole name, so "c:1_x_5.png" becomes "c-1_x_5.png".
 			return cacheFolderPath + filePath.Replace(OldChar, NewChar);
 		}

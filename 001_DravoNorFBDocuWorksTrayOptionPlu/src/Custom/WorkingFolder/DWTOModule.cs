@@ -148,7 +148,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
 			// The match ignores case, so "EN-us" selects "en-US". TrayLanguage keeps the raw value
 			// even when it is not supported.
-			foreach (string language in permitedLanguages)
+			foreach (string language in permittedLanguages)
 			{
 				if (string.Compare(language, pLocale, true, CultureInfo.InvariantCulture) == 0)
 				{
@@ -471,7 +471,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		/// プラグインのトレイ起動言語の定数
 		/// </summary>
-		private static readonly string[] permitedLanguages = new string[]{   "ja-JP",        //日本語
+		private static readonly string[] permittedLanguages = new string[]{   "ja-JP",        //日本語
 																			 "en-US",        //英語
 																			 "ko-KR",        //韓国語
 																			 "zh-CHT" };     //繁体字(中国)

@@ -98,7 +98,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// The template to use as the file property for update checking.
         /// </summary>
-        private const string FilePropertyTemplete = "<Name>{0}<ID>{1}<ModifiedDate>{2}";
+        private const string FilePropertyTemplate = "<Name>{0}<ID>{1}<ModifiedDate>{2}";
 
         /// <summary>
         /// The background thread for update monitoring.
@@ -489,9 +489,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // The copy gets this tray's cabinet ID before the request is sent.
                 wfolderCommunicationModel.CheckInfo authInfo = DWTOWebAPIOperation.AuthInfo;
                 authInfo.cabinetId = urlInfo.CabinetID;
-                bool getCascade = false;
-                bool getUrl = true;
-                DWTOWebAPIOperation.WebapiServer.GetObjectList2(authInfo, DWTOWebAPIOperation.WebapiOptions, urlInfo.FolderID, out objectNode, getCascade, getUrl);
+                bool getFolder = false;
+                bool getFile = true;
+                DWTOWebAPIOperation.WebapiServer.GetObjectList2(authInfo, DWTOWebAPIOperation.WebapiOptions, urlInfo.FolderID, out objectNode, getFolder, getFile);
 
                 // A null result, or an empty folder before any file was seen, keeps the previous
                 // list and sends no notification; emptying a folder is reported below.
@@ -512,7 +512,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                         string filePropertyWithModifiedTime =
                             string.Format(
                                 CultureInfo.InvariantCulture,
-                                FilePropertyTemplete,
+                                FilePropertyTemplate,
                                 node.name,
                                 node.uri,
                                 node.modifiedDate);
@@ -563,9 +563,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
             // The list is copied first so the loop does not run over the shared list while logout
             // may change it.
-            List<string> successLogoutCabinet = new List<string>();
-            successLogoutCabinet.AddRange(DWTOWebAPIOperation.LoginedCabinetList);
-            foreach (string cabinet in successLogoutCabinet)
+            List<string> cabinetsToLogOut = new List<string>();
+            cabinetsToLogOut.AddRange(DWTOWebAPIOperation.LoginedCabinetList);
+            foreach (string cabinet in cabinetsToLogOut)
             {
                 wfolderCommunicationModel.CheckInfo authInfo = DWTOWebAPIOperation.AuthInfo;
                 authInfo.cabinetId = cabinet;

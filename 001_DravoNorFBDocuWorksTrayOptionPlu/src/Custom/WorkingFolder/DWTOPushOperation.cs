@@ -37,7 +37,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// ログファイルパス
         /// </summary>
-        private const string LogPathTemplete = "{0}|_dwtoplgwf";
+        private const string LogPathTemplate = "{0}|_dwtoplgwf";
         #endregion
 
         #region 各通知値のenum
@@ -86,7 +86,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// 成功終了値
         /// </summary>
-        private const int SUCCED_RETURN = 0;
+        private const int SUCCEED_RETURN = 0;
         #endregion
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
             // ログ情報
             this.logInfo.logFlag = true;
-            this.logInfo.logPath = string.Format(LogPathTemplete, DWTOWebAPIOperation.LogFolderPath);
+            this.logInfo.logPath = string.Format(LogPathTemplate, DWTOWebAPIOperation.LogFolderPath);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             try
             {
                 // プロキシを扱うDllのインポートメソッドを呼び出し、プロキシ情報を取得する。
-                if (GetProxyInfo(ref useFlag, host, ref proxyPort, userName, pass) != SUCCED_RETURN)
+                if (GetProxyInfo(ref useFlag, host, ref proxyPort, userName, pass) != SUCCEED_RETURN)
                 {
                     // A non-zero return gives an empty ProxyInfo, the same as using no proxy.
                     return proxyInfo;

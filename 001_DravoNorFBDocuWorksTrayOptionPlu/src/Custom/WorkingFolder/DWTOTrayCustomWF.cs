@@ -194,10 +194,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			++DWTOModuleCustom.CountUploadOrDownload;
 			try
 			{
-				uint nBranchNo = 0;
-				string strBranchName = string.Empty;
-				tray.FileOperation.GetBranchNumber(out nBranchNo, out strBranchName);
-				var push = new DWTOWebAPIOperation_PushFile(this.urlInfo, srcPath, strBranchName, nBranchNo, bMove);
+				uint branchDigits = 0;
+				string branchSeparator = string.Empty;
+				tray.FileOperation.GetBranchNumber(out branchDigits, out branchSeparator);
+				var push = new DWTOWebAPIOperation_PushFile(this.urlInfo, srcPath, branchSeparator, branchDigits, bMove);
 				DWTOTray.ThrowExceptionForHResult(push.RunWithCallback((IDWTOCallback)pCallback));
 				return new DWTOFile(tray, push.FileData, tray.FindIcon(push.FileData.name), push.UserInfo);
 			}
@@ -222,10 +222,10 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			fileInfo.GetDocumentID(out documentID);
 			fileInfo.GetFolderID(out folderID);
 			DWTOTray.ThrowExceptionForHResult(DWTOWebAPIOperation.Approve(hwndOwner, this.urlInfo, pCallback));
-			uint nBranchNo = 0;
-			string strBranchName = string.Empty;
-			tray.FileOperation.GetBranchNumber(out nBranchNo, out strBranchName);
-			var move = new DWTOWebAPIOperation_MoveObject(this.urlInfo, documentID, folderID, this.urlInfo.FolderID, strBranchName, nBranchNo);
+			uint branchDigits = 0;
+			string branchSeparator = string.Empty;
+			tray.FileOperation.GetBranchNumber(out branchDigits, out branchSeparator);
+			var move = new DWTOWebAPIOperation_MoveObject(this.urlInfo, documentID, folderID, this.urlInfo.FolderID, branchSeparator, branchDigits);
 			DWTOTray.ThrowExceptionForHResult(move.RunWithCallback((IDWTOCallback)pCallback));
 			return new DWTOFile(tray, move.FileData, tray.FindIcon(move.FileData.name), move.UserInfo);
 		}

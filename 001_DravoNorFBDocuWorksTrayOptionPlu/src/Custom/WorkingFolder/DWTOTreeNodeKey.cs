@@ -15,9 +15,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// キャビネット情報セット(画面表示と権限確認用)
         public const string TemplateObjectKey = "DWTOTreeNodeKeyType|{0} * ID|{1} * URL|{2} * Permission|{3}";
         /// 第一のセパレータ
-        public const char FirstSeperator = '*';
+        public const char FirstSeparator = '*';
         /// 第二のセパレータ
-        public const char SecondSeperator = '|';
+        public const char SecondSeparator = '|';
         /// 順序指定ID：ノード情報の種別
         public const int IndexDWTOTreeNodeKeyType = 0;
         /// 順序指定ID：キャビネット情報のID

@@ -87,7 +87,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// 重试次数默认值
         /// </summary>
-        private const int RETRYTIMES_DEFAULT_SECOND = 2;
+        private const int RETRYTIMES_DEFAULT = 2;
 
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// 处理成功
         /// </summary>
-        private const int SUCCED_RETURN = 0;
+        private const int SUCCEED_RETURN = 0;
 
         /// <summary>
         /// WFSのwebapi接続用
@@ -149,7 +149,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// {0} is LogFolderPath. See WebapiOptions.
         /// </summary>
-        private const string LogPathTemplete = @"{0}|_dwtoplgwf";
+        private const string LogPathTemplate = @"{0}|_dwtoplgwf";
         private const string UserAgent = "DocuWorks Tray Option/2.3.1/{0}";
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 if (m_RetryTimes < 0)
                 {
-                    m_RetryTimes = ReadRegisterInt(DWTORegisterInfo.subKey, Retry_Times, RETRYTIMES_DEFAULT_SECOND);
+                    m_RetryTimes = ReadRegisterInt(DWTORegisterInfo.subKey, Retry_Times, RETRYTIMES_DEFAULT);
                     return m_RetryTimes;
                 }
                 else
@@ -395,7 +395,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 webapiOptions.loginTimeOut = ThreadLoginTimeOut;
                 webapiOptions.logFlag = true;
                 // With the default folder this gives "C:\Log|_dwtoplgwf".
-                webapiOptions.logPath = String.Format(LogPathTemplete, LogFolderPath);
+                webapiOptions.logPath = String.Format(LogPathTemplate, LogFolderPath);
                 webapiOptions.operationTimeOut = ThreadOtherOperationTimeOut;
                 // The OS version string becomes the third segment of the user agent.
                 webapiOptions.userAgent = String.Format(CultureInfo.InvariantCulture, UserAgent, System.Environment.OSVersion.VersionString);
@@ -439,7 +439,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // プロキシサーバーの情報を取得
                 stat = GetProxyInfo(ref flag, paramHost, ref paramPort, paramName, paramPass);
                 // A non-zero status from DWNetSet returns the default structure, meaning no proxy.
-                if (stat != SUCCED_RETURN)
+                if (stat != SUCCEED_RETURN)
                 {
                     return proxyParams;
                 }
@@ -490,7 +490,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         ///   password     プロキシサーバのパスワードを返します
         /// </summary>
         [DllImport("DWNetSet.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetProxyInfo(ref bool bUseFlag, StringBuilder hostrProxyAddrst, ref int nProxyPort, StringBuilder userstrUserNamename, StringBuilder strPwd);
+        private static extern int GetProxyInfo(ref bool bUseFlag, StringBuilder host, ref int nProxyPort, StringBuilder username, StringBuilder strPwd);
 
 
 
@@ -764,7 +764,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         private const string PasswordItem = "pass";
         private const string SavePasswordFlagItem = "SaveFlag";
 
-        private const string HashSeparater = ".";
+        private const string HashSeparator = ".";
 
         #endregion
         #region 属性 - トレイ連携ファイルのキャビネット
@@ -855,7 +855,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             // times out.
             if (this.GetType() == typeof(DWTOWebAPIOperation_PullFile) || this.GetType() == typeof(DWTOWebAPIOperation_PushFile))
             {
-                thread = new Thread(new ThreadStart(SubTreadProc));
+                thread = new Thread(new ThreadStart(SubThreadProc));
                 thread.Start();
                 WatchWithCallback(callBack);
             }
@@ -863,7 +863,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 lock (webapiLock)
                 {
-                    thread = new Thread(new ThreadStart(SubTreadProc));
+                    thread = new Thread(new ThreadStart(SubThreadProc));
                     thread.Start();
                     WatchWithCallback(callBack);
                 }
@@ -924,7 +924,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             // and closed only after watching ends.
             if (this.GetType() == typeof(DWTOWebAPIOperation_PullFile) || this.GetType() == typeof(DWTOWebAPIOperation_PushFile))
             {
-                thread = new Thread(new ThreadStart(SubTreadProc));
+                thread = new Thread(new ThreadStart(SubThreadProc));
                 thread.Start();
                 Watch();
             }
@@ -932,7 +932,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 lock (webapiLock)
                 {
-                    thread = new Thread(new ThreadStart(SubTreadProc));
+                    thread = new Thread(new ThreadStart(SubThreadProc));
                     thread.Start();
                     Watch();
                 }
@@ -1014,7 +1014,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// スレッドを実行します。
         /// </summary>
-        private void SubTreadProc()
+        private void SubThreadProc()
         {
             // Reset first, so a reused instance does not report the previous run's code.
             this.result = DWTOError.DWTO_S_OK;
@@ -1127,7 +1127,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
                     // This is reached both when the cabinet is not yet signed in and after a
                     // 0x80082011 result.
-                    int ret = RecordTrueAuthencation(hwndOwner, operation.UrlInfo);
+                    int ret = RecordTrueAuthentication(hwndOwner, operation.UrlInfo);
                     if (ret != DWTOError.DWTO_S_OK)
                         return ret;
 
@@ -1205,7 +1205,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <param name="hwndOwner">オーナーハンドル</param>
         /// <param name="info">Url情報</param>
         /// <returns>処理結果</returns>
-        private static int RecordTrueAuthencation(IntPtr hwndOwner, DWTOUrlInfo info)
+        private static int RecordTrueAuthentication(IntPtr hwndOwner, DWTOUrlInfo info)
         {
             int result;
             while (true)
@@ -1330,15 +1330,15 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 using (DWTOWFAuthenticationForm authenForm = new DWTOWFAuthenticationForm())
                 {
-                    CheckInfo myCheCheckInfo = AuthInfo;
+                    CheckInfo dialogAuthInfo = AuthInfo;
                     // After an explicit clear, the dialog opens with an empty name and password
                     // instead of the remembered ones.
                     if (IsUserInfoCleared)
                     {
-                        myCheCheckInfo.password = string.Empty;
-                        myCheCheckInfo.userName = string.Empty;
+                        dialogAuthInfo.password = string.Empty;
+                        dialogAuthInfo.userName = string.Empty;
                     }
-                    authenForm.AuthInfo = myCheCheckInfo;
+                    authenForm.AuthInfo = dialogAuthInfo;
                     authenForm.IsStartLogin = StartLoginFlag;
                     authenForm.IsSavePassword = SavePasswordFlag;
                     if (IsHideLoginCb)
@@ -1403,12 +1403,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                         // Stored as "<encrypted text>.<Base64 MD5 of the encrypted text>". The
                         // 16-byte hash encodes to 24 Base64 characters. GetAuthInfoForRegister
                         // rejects the entry when the hash does not match.
-                        regKey.SetValue(UserNameItem, string.Join(HashSeparater,
+                        regKey.SetValue(UserNameItem, string.Join(HashSeparator,
                             new string[] { userName, Convert.ToBase64String(CalcMD5Hash(userName)) }));
                         if (SavePasswordFlag)
                         {
                             string password = DWTOWebAPIOperation.Encrypt(info.password);
-                            regKey.SetValue(PasswordItem, string.Join(HashSeparater,
+                            regKey.SetValue(PasswordItem, string.Join(HashSeparator,
                                 new string[] { password, Convert.ToBase64String(CalcMD5Hash(password)) }));
                             regKey.SetValue(SavePasswordFlagItem, 1, RegistryValueKind.DWord);
                         }
@@ -1441,7 +1441,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 {
                     // When the value is missing, Split returns one element and name[1] throws. The
                     // catch then clears the user, the password and both flags.
-                    string[] name = ((string)regKey.GetValue(UserNameItem, string.Empty)).Split(HashSeparater.ToCharArray());
+                    string[] name = ((string)regKey.GetValue(UserNameItem, string.Empty)).Split(HashSeparator.ToCharArray());
                     if (Convert.ToBase64String(CalcMD5Hash(name[0])) != name[1])
                     {
                         throw new Exception();
@@ -1451,7 +1451,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     SavePasswordFlag = ((int)regKey.GetValue(SavePasswordFlagItem, 0) == 1);
                     if (SavePasswordFlag)
                     {
-                        string[] pass = ((string)regKey.GetValue(PasswordItem, string.Empty)).Split(HashSeparater.ToCharArray());
+                        string[] pass = ((string)regKey.GetValue(PasswordItem, string.Empty)).Split(HashSeparator.ToCharArray());
                         if (Convert.ToBase64String(CalcMD5Hash(pass[0])) != pass[1])
                         {
                             throw new Exception();

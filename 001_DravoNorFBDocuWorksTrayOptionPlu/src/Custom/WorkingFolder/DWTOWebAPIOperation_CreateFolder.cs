@@ -33,7 +33,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// ファイル名の桁セパレータ
         /// </summary>
-        string seperator;
+        string separator;
 
         /// <summary>
         /// 桁数
@@ -45,12 +45,12 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// </summary>
         /// <param name="info"></param>
         /// <param name="name">フォルダ名。</param>
-        public DWTOWebAPIOperation_CreateFolder(DWTOUrlInfo info, string name, string seperator, uint figure)
+        public DWTOWebAPIOperation_CreateFolder(DWTOUrlInfo info, string name, string separator, uint figure)
             : base(info)
         {
             // The separator and figure are stored but DoWork does not read them.
             folderName = name;
-            this.seperator = seperator;
+            this.separator = separator;
             this.figure = figure;
         }
 

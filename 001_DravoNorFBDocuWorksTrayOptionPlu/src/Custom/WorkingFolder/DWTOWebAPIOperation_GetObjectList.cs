@@ -164,14 +164,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
                 // Writable overrides readable, so the result is Normal if writable, ReadOnly if
                 // only readable, and Hiden if neither.
-                string readOrWriahblePermission = "<Hiden>";
+                string permission = "<Hiden>";
                 if (objects[i].readable)
                 {
-                    readOrWriahblePermission = "<ReadOnly>";
+                    permission = "<ReadOnly>";
                 }
                 if (objects[i].writable)
                 {
-                    readOrWriahblePermission = "<Normal>";
+                    permission = "<Normal>";
                 }
 
                 // オブジェクトTreeNodeを構築する。
@@ -180,7 +180,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // kinds alike.
                 node.Name = string.Format(CultureInfo.InvariantCulture,
                     "DWTOTreeNodeKeyType|{0} * ID|{1} * URL|{2} * Permission|{3}",
-                    imageName, objects[i].uri, objects[i].webURL, readOrWriahblePermission);
+                    imageName, objects[i].uri, objects[i].webURL, permission);
                 node.Text = objectName;
 
                 node.ImageKey = imageName;

@@ -24,7 +24,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             /// These values equal the Win32 FILE_ATTRIBUTE_HIDDEN, READONLY and NORMAL flags, and
             /// the tray reads them as such.
             /// </summary>
-            public const uint Hiden = 0x00000002;
+            public const uint Hidden = 0x00000002;
             public const uint ReadOnly = 0x00000001;
             public const uint Normal = 0x00000080;
         }
@@ -129,30 +129,30 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                         // オブジェクトはドキュメントの場合
                         case (int)wfolderCommunicationModel.ObjectType.File:
                             // ファイル情報構造体を構築する。
-                            DWTOEXT_FILEDATA fileDate;
-                            fileDate.name = obj.name;
-                            fileDate.id = obj.uri;
+                            DWTOEXT_FILEDATA fileData;
+                            fileData.name = obj.name;
+                            fileData.id = obj.uri;
                             // The 64-bit size is split into two 32-bit halves. For example,
                             // 0x1_0000_0005 gives szHigh 1 and szLow 5.
-                            fileDate.szHigh = (uint)((obj.fileSize & 0xFFFFFFFF00000000) >> 32);
-                            fileDate.szLow = (uint)(obj.fileSize & 0xFFFFFFFF);
-                            fileDate.addr = obj.webURL;
-                            fileDate.attr = GetFileAttibute(
+                            fileData.szHigh = (uint)((obj.fileSize & 0xFFFFFFFF00000000) >> 32);
+                            fileData.szLow = (uint)(obj.fileSize & 0xFFFFFFFF);
+                            fileData.addr = obj.webURL;
+                            fileData.attr = GetFileAttribute(
                                 obj.readable, obj.writable);
-                            fileDate.tmCreate = ConvertStringToFileTime(obj.createTime);
+                            fileData.tmCreate = ConvertStringToFileTime(obj.createTime);
                             // Last access time is set from the modified date because the server
                             // object does not supply a separate access time.
-                            fileDate.tmLastAccess = ConvertStringToFileTime(obj.modifiedDate);
-                            fileDate.tmLastWrite = ConvertStringToFileTime(obj.modifiedDate);
+                            fileData.tmLastAccess = ConvertStringToFileTime(obj.modifiedDate);
+                            fileData.tmLastWrite = ConvertStringToFileTime(obj.modifiedDate);
                             // sz holds the marshaled struct size, presumably so the native side
                             // can check which struct version it received.
-                            fileDate.sz = (uint)Marshal.SizeOf(typeof(DWTOEXT_FILEDATA));
+                            fileData.sz = (uint)Marshal.SizeOf(typeof(DWTOEXT_FILEDATA));
 
                             // サムネイルの取出
-                            bool canCreateTmbnail = false;
+                            bool canCreateThumbnail = false;
                             if (obj.pageCount > 0)
                             {
-                                canCreateTmbnail = true;
+                                canCreateThumbnail = true;
                             }
                             else
                             {
@@ -162,13 +162,13 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                                 string extension = obj.name.Substring(splitIndex, len);
 
                                 // The extension must be one whole entry of the comma list.
-                                canCreateTmbnail = Array.IndexOf(this.ExtensionForThumbnailDoc.ToLower(
+                                canCreateThumbnail = Array.IndexOf(this.ExtensionForThumbnailDoc.ToLower(
                                     CultureInfo.CurrentCulture).Split(','),
                                     extension.ToLower(CultureInfo.CurrentCulture)) >= 0;
                             }
                             // A file goes on the shared no-page list only when it has no pages and
                             // no matching extension; the list drives the cloud mark.
-                            if (obj.pageCount == 0 && (!canCreateTmbnail))
+                            if (obj.pageCount == 0 && (!canCreateThumbnail))
                             {
                                 // 取得したページ数が０の場合、リストに保存して、
                                 // ドキュメントの上に雲のマークを表示する
@@ -194,7 +194,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                             }
 
                             // [ドキュメント]のアイコンハンドルを取得します。
-                            DWTOEXT_FILEICON icon = tray.FindIcon(fileDate.name);
+                            DWTOEXT_FILEICON icon = tray.FindIcon(fileData.name);
 
                             // ファイルユーザー情報を構築する。
                             DWTOEXT_FILEUSERINFO user;
@@ -203,7 +203,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
 
                             // DocuWorks クラスを構築する。
-                            DWTOFile file = new DWTOFile(tray, fileDate, icon, user);
+                            DWTOFile file = new DWTOFile(tray, fileData, icon, user);
 
                             // リストに加える。
                             seedList.Add(file);
@@ -246,21 +246,21 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                             // オブジェクトはドキュメントの場合
                             case (int)wfolderCommunicationModel.ObjectType.File:
                                 // ファイル情報構造体を構築する。
-                                DWTOEXT_FILEDATA fileDate;
-                                fileDate.name = obj.name;
-                                fileDate.id = obj.uri;
-                                fileDate.szHigh = (uint)((obj.fileSize & 0xFFFFFFFF00000000) >> 32);
-                                fileDate.szLow = (uint)(obj.fileSize & 0xFFFFFFFF);
-                                fileDate.addr = obj.webURL;
-                                fileDate.attr = GetFileAttibute(
+                                DWTOEXT_FILEDATA fileData;
+                                fileData.name = obj.name;
+                                fileData.id = obj.uri;
+                                fileData.szHigh = (uint)((obj.fileSize & 0xFFFFFFFF00000000) >> 32);
+                                fileData.szLow = (uint)(obj.fileSize & 0xFFFFFFFF);
+                                fileData.addr = obj.webURL;
+                                fileData.attr = GetFileAttribute(
                                     obj.readable, obj.writable);
-                                fileDate.tmCreate = ConvertStringToFileTime(obj.createTime);
-                                fileDate.tmLastAccess = ConvertStringToFileTime(obj.modifiedDate);
-                                fileDate.tmLastWrite = ConvertStringToFileTime(obj.modifiedDate);
-                                fileDate.sz = (uint)Marshal.SizeOf(typeof(DWTOEXT_FILEDATA));
+                                fileData.tmCreate = ConvertStringToFileTime(obj.createTime);
+                                fileData.tmLastAccess = ConvertStringToFileTime(obj.modifiedDate);
+                                fileData.tmLastWrite = ConvertStringToFileTime(obj.modifiedDate);
+                                fileData.sz = (uint)Marshal.SizeOf(typeof(DWTOEXT_FILEDATA));
 
                                 // [ドキュメント]のアイコンハンドルを取得します。
-                                DWTOEXT_FILEICON icon = tray.FindIcon(fileDate.name);
+                                DWTOEXT_FILEICON icon = tray.FindIcon(fileData.name);
 
                                 // ファイルユーザー情報を構築する。
                                 DWTOEXT_FILEUSERINFO user;
@@ -269,7 +269,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
 
                                 // DocuWorks クラスを構築する。
-                                DWTOFile file = new DWTOFile(tray, fileDate, icon, user);
+                                DWTOFile file = new DWTOFile(tray, fileData, icon, user);
 
                                 // リストに加える。
                                 seedList.Add(file);
@@ -295,7 +295,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <param name="readable">読み込み権限</param>
         /// <param name="writable">書き込み権限</param>
         /// <returns></returns>
-        private static uint GetFileAttibute(bool readable, bool writable)
+        private static uint GetFileAttribute(bool readable, bool writable)
         {
             // Hidden outranks read-only, and read-only outranks normal, so only one flag is ever
             // returned.
@@ -306,7 +306,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             }
             if (!readable)
             {
-                fileAttr = FileAttribute.Hiden;
+                fileAttr = FileAttribute.Hidden;
             }
 
             return fileAttr;

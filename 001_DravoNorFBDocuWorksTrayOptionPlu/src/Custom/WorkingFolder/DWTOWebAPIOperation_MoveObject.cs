@@ -26,7 +26,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         ///     仕切り文字列
         /// </summary>
-        private string seperate;
+        private string separator;
         /// <summary>
         ///     桁数
         /// </summary>
@@ -54,16 +54,16 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <param name="srcFileId">元ファイルのURI</param>
         /// <param name="srcFolderId">元フォルダのURI</param>
         /// <param name="dstFolderId">移動先フォルダのURI</param>
-        /// <param name="seperate">仕切り文字列</param>
+        /// <param name="separator">仕切り文字列</param>
         /// <param name="figure">桁数</param>
         public DWTOWebAPIOperation_MoveObject(DWTOUrlInfo info,string srcFileId,string srcFolderId,
-            string dstFolderId, string seperate, uint figure)
+            string dstFolderId, string separator, uint figure)
             : base(info)
         {
             this.srcFileId = srcFileId;
             this.dstFolderId = dstFolderId;
             this.srcFolderId = srcFolderId;
-            this.seperate = seperate;
+            this.separator = separator;
             this.figure = figure;
         }
         /// <summary>

@@ -30,7 +30,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		///     仕切り文字列
 		/// </summary>
-		private string seperator;
+		private string separator;
 
 		/// <summary>
 		///     桁数
@@ -72,15 +72,15 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <param name="info">URL情報クラスのインスタンス</param>
         /// <param name="fileName">ファイル名</param>
         /// <param name="fileID">ファイルのURI</param>
-		/// <param name="seperator">仕切り文字列</param>
+		/// <param name="separator">仕切り文字列</param>
 		/// <param name="figure">桁数</param>
 		/// <param name="isDeleteFlag">ダウンロード後送信元ファイルの削除</param>
-        public DWTOWebAPIOperation_PullFile(DWTOUrlInfo info, string fileName, string fileID,string seperator, uint figure, bool isDeleteFlag)
+        public DWTOWebAPIOperation_PullFile(DWTOUrlInfo info, string fileName, string fileID,string separator, uint figure, bool isDeleteFlag)
 			: base(info)
         {
             this.fileName = fileName;
             this.fileID = fileID;
-			this.seperator = seperator;
+			this.separator = separator;
             this.isDeleteFlag = isDeleteFlag;
 			this.figure = figure.ToString();
             // The new name starts as the requested name, so it stays valid if the download fails

@@ -21,7 +21,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         ///    仕切り文字列
         /// </summary>
-        private string seperator;
+        private string separator;
         /// <summary>
         ///    桁数
         /// </summary>
@@ -29,11 +29,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         ///    1KBのバイト数
         /// </summary>
-        private const int BitsOneKB = 1024;
+        private const int BytesPerKB = 1024;
         /// <summary>
         ///    アップロード可能ファイルサイズのデフォルト値
         /// </summary>
-        private const long DefaltMaxSizeOfFile = 2147483648;
+        private const long DefaultMaxSizeOfFile = 2147483648;
         /// <summary>
         ///    アップロード可能ファイルサイズキャッシュ
         /// </summary>
@@ -77,18 +77,18 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                     {
                         // The registry value is in megabytes; a missing key or value throws and
                         // falls to the default below.
-                        int ret = (int)key.GetValue("MaxSizeOfFileUpload");
-                        if (ret != 0)
+                        int maxSizeMB = (int)key.GetValue("MaxSizeOfFileUpload");
+                        if (maxSizeMB != 0)
                         {
                             // Widened to long before multiplying so large values do not overflow
                             // int. Example: 100 becomes 100 * 1024 * 1024 = 104857600 bytes.
-                            maxSizeOfFile = (long)ret * BitsOneKB * BitsOneKB;
+                            maxSizeOfFile = (long)maxSizeMB * BytesPerKB * BytesPerKB;
                         }
                         else
                         {
                             // A stored zero means no limit was set, so the default of 2147483648
                             // bytes (2048 MB) applies.
-                            maxSizeOfFile = DefaltMaxSizeOfFile;
+                            maxSizeOfFile = DefaultMaxSizeOfFile;
                         }
 
                         key.Close();
@@ -98,7 +98,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 {
                     // Any failure to read the registry, including a missing key, falls back to the
                     // default limit.
-                    maxSizeOfFile = DefaltMaxSizeOfFile;
+                    maxSizeOfFile = DefaultMaxSizeOfFile;
                 }
 
                 return this.maxSizeOfFile;
@@ -135,14 +135,14 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// </summary>
         /// <param name="info">URL情報クラスのインスタンス</param>
         /// <param name="file">ローカルファイル名</param>
-        /// <param name="seperator">仕切り文字列</param>
+        /// <param name="separator">仕切り文字列</param>
         /// <param name="figure">桁数</param>
         /// <param name="isDeleteFlg">アップロード後送信元ファイルの削除</param>
-        public DWTOWebAPIOperation_PushFile(DWTOUrlInfo info, string file, string seperator, uint figure, bool isDeleteFlg)
+        public DWTOWebAPIOperation_PushFile(DWTOUrlInfo info, string file, string separator, uint figure, bool isDeleteFlg)
             : base(info)
         {
             this.file = file;
-            this.seperator = seperator;
+            this.separator = separator;
             this.figure = figure;
             this.isDeleteFlg = isDeleteFlg;
         }
@@ -270,7 +270,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 creatorID = string.Empty,
                 fileSize = 0,
                 fileType = string.Empty,
-                mark = this.seperator,
+                mark = this.separator,
                 modifiedDate = File.GetLastWriteTime(path).ToString(),
                 modifiedUser = string.Empty,
                 modifiedUserID = string.Empty,

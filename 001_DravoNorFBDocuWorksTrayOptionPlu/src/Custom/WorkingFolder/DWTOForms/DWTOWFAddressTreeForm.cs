@@ -106,8 +106,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
         private void newFolderButton_Click(object sender, EventArgs e)
         {
             uint branchNumber = 0;
-            string folderOwner = string.Empty;
-            this.fileOperation.GetBranchNumber(out branchNumber, out folderOwner);
+            string branchSeparator = string.Empty;
+            this.fileOperation.GetBranchNumber(out branchNumber, out branchSeparator);
 
             string name = string.Empty;
 
@@ -126,7 +126,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
 
             // UrlInfo reads the node selected at this moment. It must stay the node the name
             // dialog was opened for.
-            DWTOWebAPIOperation_CreateFolder operation = new DWTOWebAPIOperation_CreateFolder(this.UrlInfo, name, folderOwner, branchNumber);
+            DWTOWebAPIOperation_CreateFolder operation = new DWTOWebAPIOperation_CreateFolder(this.UrlInfo, name, branchSeparator, branchNumber);
 
             DWTOWebAPIOperation.IsHideLoginCb = false;
             int errorCode = DWTOWebAPIOperation.StartOperationWithAuth(operation, this.Handle);
