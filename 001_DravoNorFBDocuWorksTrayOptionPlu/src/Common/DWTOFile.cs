@@ -475,8 +475,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Common
 							key.Close();
 							if (!string.IsNullOrEmpty(openMode))
 							{
-								string strModeVal = (string)openMode;
-								if (strModeVal == OpenFileRegisterInfo.READONLY_VALUE)
+								if (openMode == OpenFileRegisterInfo.READONLY_VALUE)
 								{
 									return false;
 								}

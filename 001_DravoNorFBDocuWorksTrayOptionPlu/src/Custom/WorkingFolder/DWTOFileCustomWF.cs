@@ -312,9 +312,8 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 			pd.cabinetId = strCabinetId;
 
 			// キャビネット名
-			string strCabinetName = "";
 			// The cabinet name is always sent as an empty string.
-			pd.cabinetName = strCabinetName;
+			pd.cabinetName = string.Empty;
 
 			// ローカルファイル名（フルパス）
 			pd.localFile = localFilePath;

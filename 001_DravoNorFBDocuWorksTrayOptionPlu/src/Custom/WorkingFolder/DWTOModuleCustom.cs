@@ -31,7 +31,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
         /// <summary>
         /// Create Wizard Help ID
         /// </summary>
-        private const string CreateWizardHelpID = "11";
+        private const int CreateWizardHelpID = 11;
 
         /// <summary>
         /// HRESULT for a request type that is not implemented.
@@ -590,7 +590,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             try
             {
                 ExcuteDWTOWinHelp excuteDWTOWinHelp = new ExcuteDWTOWinHelp();
-                excuteDWTOWinHelp.ExCuteDLL(int.Parse(CreateWizardHelpID));
+                excuteDWTOWinHelp.ExCuteDLL(CreateWizardHelpID);
             }
             catch (System.Security.SecurityException)
             {

@@ -235,7 +235,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		/// 操作履歴ヘルプのコンテキストID
 		/// </summary>
-		private const string OperationHistoryHelpID = "512";
+		private const int OperationHistoryHelpID = 512;
 
 		/// <summary>
 		/// 最後に取得した操作履歴(GetNthHistoryDataで参照する)
@@ -265,7 +265,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// </summary>
 		public void ShowHistoryWindowHelp()
 		{
-			new ExcuteDWTOWinHelp().ExCuteDLL(int.Parse(OperationHistoryHelpID));
+			new ExcuteDWTOWinHelp().ExCuteDLL(OperationHistoryHelpID);
 		}
 
 		/// <summary>

@@ -424,7 +424,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 
             bool flag = false; 	// プロキシ使用フラグ
             string address = string.Empty; 	// プロキシ名
-            string port = string.Empty; 	// ポート番号
             string name = string.Empty; 	// プロキシサーバのユーザ名
             string pass = string.Empty; 	// プロキシサーバのパスワード
 
@@ -449,7 +448,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 if (useFlag == 1)
                 {
                     address = paramHost.ToString(); // プロキシ名
-                    port = Convert.ToString(paramPort); // ポート番号
                     name = paramName.ToString(); // プロキシサーバのユーザ名
                     pass = paramPass.ToString(); // プロキシサーバのパスワード
                 }
@@ -459,7 +457,6 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // Any failure, including the DLL not loading, turns the proxy off.
                 useFlag = 0;
                 address = string.Empty; 	// プロキシ名
-                port = string.Empty; 	// ポート番号
                 name = string.Empty; 	// プロキシサーバのユーザ名
                 pass = string.Empty; 	// プロキシサーバのパスワード
             }
@@ -468,9 +465,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
             {
                 proxyParams.bflag = flag;
                 proxyParams.strAddress = address;
-                // The port goes int to string to int. The value is unchanged, and port holds a
-                // number only on this path.
-                proxyParams.nPortNumber = Convert.ToInt32(port);
+                proxyParams.nPortNumber = paramPort;
                 proxyParams.strUserName = name;
                 proxyParams.strPassword = pass;
             }
@@ -1483,8 +1478,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // missing, baseUrl is empty.
                 using (RegistryKey localKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DRAVONOR\DWTO\ExtTray\{659F9F83-0C2F-4656-B8DA-D383189E74F7}"))
                 {
-                    string SERVER = (string)localKey.GetValue("SERVER", string.Empty);
-                    info.baseUrl = SERVER;
+                    info.baseUrl = (string)localKey.GetValue("SERVER", string.Empty);
 
                     localKey.Close();
                 }

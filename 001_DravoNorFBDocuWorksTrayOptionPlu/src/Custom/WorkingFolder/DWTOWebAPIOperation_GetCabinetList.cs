@@ -54,7 +54,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // string; code that parses this key depends on the exact layout. Cabinets always
                 // carry an empty permission.
                 node.Name = string.Format(CultureInfo.InvariantCulture,
-                    "DWTOTreeNodeKeyType|{0} * ID|{1} * URL|{2} * Permission|{3}",
+                    DWTOTreeNodeKey.TemplateObjectKey,
                     "<Cabinet>", cabinets[i].cabinetId,
                     cabinets[i].cabinetURL, string.Empty);
 

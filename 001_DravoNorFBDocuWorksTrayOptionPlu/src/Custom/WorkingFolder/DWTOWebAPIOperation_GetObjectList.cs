@@ -179,7 +179,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
                 // This uses the same key layout as the cabinet nodes, so consumers parse both node
                 // kinds alike.
                 node.Name = string.Format(CultureInfo.InvariantCulture,
-                    "DWTOTreeNodeKeyType|{0} * ID|{1} * URL|{2} * Permission|{3}",
+                    DWTOTreeNodeKey.TemplateObjectKey,
                     imageName, objects[i].uri, objects[i].webURL, permission);
                 node.Text = objectName;
 

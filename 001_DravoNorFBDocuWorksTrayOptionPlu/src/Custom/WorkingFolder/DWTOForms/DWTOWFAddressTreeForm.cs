@@ -301,7 +301,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
             // second part splits on '|' into "b" and "123", giving "123". The key needs at least
             // one '*' and a '|' after it, or indexing throws. "<Root>" has neither, and
             // BeforeExpand returns before reaching it.
-            return objectKey.Split(new char[] { '*' })[1].Split(new char[] { '|' })[1].Trim();
+            return objectKey.Split(new char[] { DWTOTreeNodeKey.FirstSeparator })[DWTOTreeNodeKey.IndexID].Split(new char[] { DWTOTreeNodeKey.SecondSeparator })[1].Trim();
         }
 
         /// <summary>
@@ -318,11 +318,11 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
                 node = node.Parent;
             }
 
-            string[] cabinetKey = node.Name.Split(new char[] { '*' });
+            string[] cabinetKey = node.Name.Split(new char[] { DWTOTreeNodeKey.FirstSeparator });
             // If the field has no '|', IndexOf returns -1, so index becomes 0 and the whole field
             // is used. Example: "c|/cab " gives "/cab".
-            int index = cabinetKey[2].IndexOf('|') + 1;
-            return cabinetKey[2].Substring(index).Trim();
+            int index = cabinetKey[DWTOTreeNodeKey.IndexURL].IndexOf(DWTOTreeNodeKey.SecondSeparator) + 1;
+            return cabinetKey[DWTOTreeNodeKey.IndexURL].Substring(index).Trim();
         }
 
         /// <summary>
@@ -332,9 +332,9 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
         /// <returns>キャビネットの UrlInfo です。</returns>
         private static DWTOUrlInfo GetUrlInfo(TreeNode node)
         {
-            string[] nodeKey = node.Name.Split(new char[] { '*' });
-            int index = nodeKey[2].IndexOf('|') + 1;
-            string folderPath = nodeKey[2].Substring(index).Trim();
+            string[] nodeKey = node.Name.Split(new char[] { DWTOTreeNodeKey.FirstSeparator });
+            int index = nodeKey[DWTOTreeNodeKey.IndexURL].IndexOf(DWTOTreeNodeKey.SecondSeparator) + 1;
+            string folderPath = nodeKey[DWTOTreeNodeKey.IndexURL].Substring(index).Trim();
 
             // The folder path comes from this node's own third field. The cabinet path comes from
             // its level-1 ancestor.

@@ -20,7 +20,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
         /// <summary>
         /// 設定フォームの[ヘルプ]ボタンに割り当てるヘルプIDです。
         /// </summary>
-        private const string SettingFormHelpID = "511";
+        private const int SettingFormHelpID = 511;
 
         /// <summary>
         /// ユーザごとのモジュール設定を保存するレジストリキーのパスです。
@@ -371,7 +371,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder.DWTOForms
             {
                 ExcuteDWTOWinHelp execute = new ExcuteDWTOWinHelp();
                 // The constant parses to the help ID 511.
-                execute.ExCuteDLL(int.Parse(SettingFormHelpID));
+                execute.ExCuteDLL(SettingFormHelpID);
             }
             catch
             {
