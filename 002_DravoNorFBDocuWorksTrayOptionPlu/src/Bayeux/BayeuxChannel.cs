@@ -56,7 +56,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Ba
         /// <summary>
         /// Override ToString
         /// </summary>
-        /// <returns>BayuexChannel</returns>
+        /// <returns>BayeuxChannel</returns>
         public override string ToString()
         {
             // Example: channel "/tray@abc" with the flag set gives "/tray@abc,True". Equals and

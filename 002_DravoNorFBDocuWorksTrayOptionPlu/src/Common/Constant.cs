@@ -134,7 +134,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.WorkingFolder.PushNotifyLib.Co
         /// </summary>
         public const string Data = "data";
         /// <summary>
-        /// Bayuex message
+        /// Bayeux message
         /// </summary>
         public static readonly string[] BayeuxMessage = new[]
                 {
