@@ -693,7 +693,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		/// 依存関係にあるサーバ上のサムネイル画像を取得する処理の実行判断
 		///
-		/// キャッシュファイル名の取得には、cabinetID, fileData, ThumbImageFileNameTempleteが使用される
+		/// キャッシュファイル名の取得には、cabinetID, fileData, ThumbImageFileNameTemplateが使用される
 		/// </summary>
 		/// <param name="cabinetID">キャビネットID</param>
 		/// <param name="fileData">FILEDATA構造体情報</param>
@@ -722,7 +722,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		/// サムネイル画像のハンドルを取得
 		///
-		/// キャッシュファイル名の取得には、cabinetID, fileData, ThumbImageFileNameTempleteが使われる
+		/// キャッシュファイル名の取得には、cabinetID, fileData, ThumbImageFileNameTemplateが使われる
 		/// </summary>
 		/// <param name="cabinetID">キャビネットID</param>
 		/// <param name="fileData">FILEDATA構造体情報</param>
@@ -759,7 +759,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		/// サムネイル画像を保存
 		///
-		/// ファイルの取得には、cabinetID, fileData, ThumbImageFileNameTempleteが使用される
+		/// ファイルの取得には、cabinetID, fileData, ThumbImageFileNameTemplateが使用される
 		/// </summary>
 		/// <param name="handle">サムネイル画像のハンドル</param>
 		/// <param name="cx">サムネイル画像の横幅</param>
@@ -862,7 +862,7 @@ namespace DravoNor.FB.DocuWorks.TrayOption.Plugin.Custom.WorkingFolder
 		/// <summary>
 		/// サムネイル画像のファイルパスを取得
 		///
-		/// ThumbImageFileNameTempleteで定義されているフォーマットと、OldChar、NewCharの置き換えで作成する。
+		/// ThumbImageFileNameTemplateで定義されているフォーマットと、OldChar、NewCharの置き換えで作成する。
 		/// サムネイル画像は、cacheFolderPath以下に存在する。
 		/// </summary>
 		/// <param name="cabinetID">キャビネットID</param>
